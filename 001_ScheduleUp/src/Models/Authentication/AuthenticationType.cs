@@ -1,0 +1,9 @@
+namespace ScheduleUp.Models.Authentication
+{
+    public enum AuthenticationType
+    {
+        Google,
+        Facebook,
+        EmailPassword
+    }
+}

@@ -1,0 +1,15 @@
+using Android.App;
+using Android.Widget;
+
+namespace ScheduleUp.Services.Droid
+{
+    class Toast : IToast
+    {
+        public void Show(string message)
+        {
+            // Uses the application context, so no activity is needed. The caller must be on a
+            // thread with a Looper.
+            Android.Widget.Toast.MakeText(Application.Context, message, ToastLength.Long).Show();
+        }
+    }
+}

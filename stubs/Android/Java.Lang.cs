@@ -1,11 +1,12 @@
-// Stand-in for the Java.Lang / Java.Util bindings of Mono.Android: boxed Java values that carry their .NET value.
+// Stand-in for the Java.Lang / Java.Util / Java.Net bindings of Mono.Android: boxed Java values that carry their .NET value.
 using System;
 
 namespace Java.Lang
 {
     public class Object : IDisposable
     {
-        public virtual void Dispose() { }
+        public virtual void Dispose() => Dispose(true);
+        protected virtual void Dispose(bool disposing) { }
         public static implicit operator Object(string value) => value == null ? null : new String(value);
         public static implicit operator Object(bool value) => new Boolean(value);
         public static implicit operator Object(long value) => new Long(value);
@@ -83,4 +84,24 @@ namespace Java.Util
 namespace Java.Util.Concurrent
 {
     public enum TimeUnit { Milliseconds, Seconds, Minutes }
+}
+
+namespace Java.Net
+{
+    public class UnknownHostException : Java.Lang.Exception
+    {
+        public UnknownHostException(string host) : base(host) { }
+    }
+
+    public sealed class InetAddress : Java.Lang.Object
+    {
+        /// <summary>The stand-in device is online; a test may take it offline.</summary>
+        public static bool NetworkAvailable { get; set; } = true;
+        private InetAddress(string hostName) { HostName = hostName; }
+        public string HostName { get; }
+        /// <summary>Answers as a connected device would, without touching the network.</summary>
+        public static InetAddress GetByName(string host) =>
+            NetworkAvailable ? new InetAddress(host) : throw new UnknownHostException(host);
+        public override string ToString() => HostName;
+    }
 }

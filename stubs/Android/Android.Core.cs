@@ -385,6 +385,12 @@ namespace Android.Telephony
 
 namespace Android.Runtime
 {
+    public static class ResourceIdManager
+    {
+        /// <summary>The app's resource ids are the ones aapt compiled in: nothing to update.</summary>
+        public static void UpdateIdValues() { }
+    }
+
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute { }
 

@@ -45,16 +45,16 @@ namespace Xamarin.Forms
             // Loaded assemblies and, once, those they reference, so DependencyService finds every [assembly: Dependency].
             public Assembly[] GetAssemblies()
             {
-                var seen = AppDomain.CurrentDomain.GetAssemblies().ToDictionary(a => a.GetName().Name, a => a);
-                var todo = new Queue<Assembly>(seen.Values);
-                while (todo.Count > 0)
-                    foreach (var name in todo.Dequeue().GetReferencedAssemblies())
+                var found = AppDomain.CurrentDomain.GetAssemblies().ToList();
+                var names = new HashSet<string>(found.Select(a => a.GetName().Name));
+                for (var i = 0; i < found.Count; i++)
+                    foreach (var name in found[i].GetReferencedAssemblies())
                     {
-                        if (seen.ContainsKey(name.Name) || name.Name.StartsWith("System") || name.Name.StartsWith("Microsoft")) continue;
-                        try { var a = Assembly.Load(name); seen[name.Name] = a; todo.Enqueue(a); }
-                        catch (Exception) { seen[name.Name] = null; }
+                        if (!names.Add(name.Name) || name.Name.StartsWith("System") || name.Name.StartsWith("Microsoft")) continue;
+                        try { found.Add(Assembly.Load(name)); }
+                        catch (Exception) { }
                     }
-                return seen.Values.Where(a => a != null).ToArray();
+                return found.ToArray();
             }
 
             public string GetHash(string input) => GetMD5Hash(input);

@@ -5,6 +5,7 @@ using System;
 using System.ComponentModel;
 using Android.App;
 using Android.Content;
+using Android.Views;
 
 namespace Xamarin.Forms
 {
@@ -34,13 +35,12 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public class VisualElementRenderer<TElement> : Java.Lang.Object where TElement : VisualElement
+    public class VisualElementRenderer<TElement> : ViewGroup where TElement : VisualElement
     {
-        protected VisualElementRenderer(Context context) { Context = context; }
+        protected VisualElementRenderer(Context context) : base(context) { }
 
-        public Context Context { get; }
         public TElement Element { get; private set; }
-        public bool IsShown { get; protected set; }
+        public ViewGroup ViewGroup => this;
         public event EventHandler<ElementChangedEventArgs<TElement>> ElementChanged;
 
         public void SetElement(TElement element)
@@ -54,14 +54,11 @@ namespace Xamarin.Forms.Platform.Android
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) => ElementChanged?.Invoke(this, e);
         protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
-        protected virtual void OnLayout(bool changed, int l, int t, int r, int b) { }
-        protected virtual void OnAttachedToWindow() { }
-        protected virtual void OnDetachedFromWindow() { }
 
-        public override void Dispose() => Dispose(true);
-        protected virtual void Dispose(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing && Element != null) Element.PropertyChanged -= OnElementPropertyChanged;
+            base.Dispose(disposing);
         }
     }
 

@@ -239,6 +239,8 @@ namespace Android.App
             new Dictionary<string, Func<Intent, (Result, Intent)>>();
         private Android.Widget.FrameLayout _content;
 
+        /// <summary>What the OS calls when it creates the activity.</summary>
+        public void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         protected virtual void OnNewIntent(Intent intent) { }

@@ -22,6 +22,8 @@ namespace Xamarin.Forms.Platform.Android
         public static TimeSpan Now { get; private set; }
         /// <summary>How long RunUntilIdle waits at most for async work started on the main thread.</summary>
         public static TimeSpan MaxWait { get; set; } = TimeSpan.FromSeconds(10);
+        /// <summary>How long the queue must stay empty, with nothing running, to count as idle.</summary>
+        public static TimeSpan QuietTime { get; set; } = TimeSpan.FromMilliseconds(150);
 
         internal static void Attach()
         {
@@ -57,9 +59,12 @@ namespace Xamarin.Forms.Platform.Android
                     while (Queue.Count == 0)
                     {
                         var left = end - DateTime.UtcNow;
-                        if (_running == 0) return true;
+                        // Work the app handed to the thread pool posts back here when it ends: the queue
+                        // counts as idle once it has stayed empty for QuietTime with nothing running.
+                        if (_running == 0 && !Monitor.Wait(Gate, QuietTime) && Queue.Count == 0
+                            && ThreadPool.PendingWorkItemCount == 0) return true;
                         if (left <= TimeSpan.Zero) return false;
-                        Monitor.Wait(Gate, left);
+                        if (_running > 0) Monitor.Wait(Gate, left);
                     }
                     next = Queue.Dequeue();
                 }

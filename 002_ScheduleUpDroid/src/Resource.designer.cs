@@ -908,6 +908,302 @@ namespace ScheduleUp.Droid {
 			
 			private Styleable() {
 			}
+			
+			public static int[] ActionBar;
+			public static int[] ActionBarLayout;
+			public static int[] ActionMenuItemView;
+			public static int[] ActionMenuView;
+			public static int[] ActionMode;
+			public static int[] ActivityChooserView;
+			public static int[] AlertDialog;
+			public static int[] AnimatedStateListDrawableCompat;
+			public static int[] AnimatedStateListDrawableItem;
+			public static int[] AnimatedStateListDrawableTransition;
+			public static int[] AppBarLayout;
+			public static int[] AppBarLayoutStates;
+			public static int[] AppBarLayout_Layout;
+			public static int[] AppCompatImageView;
+			public static int[] AppCompatSeekBar;
+			public static int[] AppCompatTextHelper;
+			public static int[] AppCompatTextView;
+			public static int[] AppCompatTheme;
+			public static int[] BottomAppBar;
+			public static int[] BottomNavigationView;
+			public static int[] BottomSheetBehavior_Layout;
+			public static int[] ButtonBarLayout;
+			public static int[] CardView;
+			public static int[] Chip;
+			public static int[] ChipGroup;
+			public static int[] CollapsingToolbarLayout;
+			public static int[] CollapsingToolbarLayout_Layout;
+			public static int[] ColorStateListItem;
+			public static int[] CompoundButton;
+			public static int[] com_facebook_like_view;
+			public static int[] com_facebook_login_view;
+			public static int[] com_facebook_profile_picture_view;
+			public static int[] CoordinatorLayout;
+			public static int[] CoordinatorLayout_Layout;
+			public static int[] DesignTheme;
+			public static int[] DrawerArrowToggle;
+			public static int[] FloatingActionButton;
+			public static int[] FloatingActionButton_Behavior_Layout;
+			public static int[] FlowLayout;
+			public static int[] FontFamily;
+			public static int[] FontFamilyFont;
+			public static int[] ForegroundLinearLayout;
+			public static int[] GradientColor;
+			public static int[] GradientColorItem;
+			public static int[] LinearLayoutCompat;
+			public static int[] LinearLayoutCompat_Layout;
+			public static int[] ListPopupWindow;
+			public static int[] LoadingImageView;
+			public static int[] MaterialButton;
+			public static int[] MaterialCardView;
+			public static int[] MaterialComponentsTheme;
+			public static int[] MediaRouteButton;
+			public static int[] MenuGroup;
+			public static int[] MenuItem;
+			public static int[] MenuView;
+			public static int[] NavigationView;
+			public static int[] PopupWindow;
+			public static int[] PopupWindowBackgroundState;
+			public static int[] RecycleListView;
+			public static int[] RecyclerView;
+			public static int[] ScrimInsetsFrameLayout;
+			public static int[] ScrollingViewBehavior_Layout;
+			public static int[] SearchView;
+			public static int[] SfSchedule;
+			public static int[] SignInButton;
+			public static int[] Snackbar;
+			public static int[] SnackbarLayout;
+			public static int[] Spinner;
+			public static int[] StateListDrawable;
+			public static int[] StateListDrawableItem;
+			public static int[] SwitchCompat;
+			public static int[] TabItem;
+			public static int[] TabLayout;
+			public static int[] TextAppearance;
+			public static int[] TextInputLayout;
+			public static int[] ThemeEnforcement;
+			public static int[] Toolbar;
+			public static int[] View;
+			public static int[] ViewBackgroundHelper;
+			public static int[] ViewStubCompat;
+		}
+		
+		public partial class Color {
+			
+			static Color() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Color() {
+			}
+			
+			// aapt resource value: 0x7f050000
+			public const int selected_tab = 2131034112;
+			
+			// aapt resource value: 0x7f050001
+			public const int tabLayout = 2131034113;
+		}
+		
+		public partial class Drawable {
+			
+			static Drawable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
+			}
+			
+			// aapt resource value: 0x7f070000
+			public const int add_circle_blue_36 = 2131165184;
+			
+			// aapt resource value: 0x7f070001
+			public const int baseline_block_black_24 = 2131165185;
+			
+			// aapt resource value: 0x7f070002
+			public const int baseline_check_black_24 = 2131165186;
+			
+			// aapt resource value: 0x7f070003
+			public const int baseline_delete_black_24 = 2131165187;
+			
+			// aapt resource value: 0x7f070004
+			public const int baseline_import_contacts_black_24 = 2131165188;
+			
+			// aapt resource value: 0x7f070005
+			public const int baseline_phone_white_24 = 2131165189;
+			
+			// aapt resource value: 0x7f070006
+			public const int baseline_save_black_24 = 2131165190;
+			
+			// aapt resource value: 0x7f070007
+			public const int baseline_schedule_black_24 = 2131165191;
+			
+			// aapt resource value: 0x7f070008
+			public const int baseline_send_black_24 = 2131165192;
+			
+			// aapt resource value: 0x7f070009
+			public const int baseline_shopping_cart_white_24 = 2131165193;
+			
+			// aapt resource value: 0x7f07000a
+			public const int baseline_sms_failed_black_36dp = 2131165194;
+			
+			// aapt resource value: 0x7f07000b
+			public const int baseline_sms_white_24 = 2131165195;
+			
+			// aapt resource value: 0x7f07000c
+			public const int baseline_sync_black_36dp = 2131165196;
+			
+			// aapt resource value: 0x7f07000d
+			public const int facebook = 2131165197;
+			
+			// aapt resource value: 0x7f07000e
+			public const int google = 2131165198;
+			
+			// aapt resource value: 0x7f07000f
+			public const int ic_add = 2131165199;
+			
+			// aapt resource value: 0x7f070010
+			public const int ic_baseline_signal_cellular_no_sim_black_36dp = 2131165200;
+			
+			// aapt resource value: 0x7f070011
+			public const int ic_calendar_day_not_selected = 2131165201;
+			
+			// aapt resource value: 0x7f070012
+			public const int ic_calendar_day_selected = 2131165202;
+			
+			// aapt resource value: 0x7f070013
+			public const int ic_outline_do_not_disturb_on_black_36dp = 2131165203;
+			
+			// aapt resource value: 0x7f070014
+			public const int outline_account_circle_black_24 = 2131165204;
+			
+			// aapt resource value: 0x7f070015
+			public const int outline_add_shopping_cart_black_24 = 2131165205;
+			
+			// aapt resource value: 0x7f070016
+			public const int outline_assignment_black_24 = 2131165206;
+			
+			// aapt resource value: 0x7f070017
+			public const int outline_assignment_black_48 = 2131165207;
+			
+			// aapt resource value: 0x7f070018
+			public const int outline_attach_money_black_24 = 2131165208;
+			
+			// aapt resource value: 0x7f070019
+			public const int outline_badge_black_24 = 2131165209;
+			
+			// aapt resource value: 0x7f07001a
+			public const int outline_business_black_24 = 2131165210;
+			
+			// aapt resource value: 0x7f07001b
+			public const int outline_calendar_today_black_24 = 2131165211;
+			
+			// aapt resource value: 0x7f07001c
+			public const int outline_calendar_view_month_black_24 = 2131165212;
+			
+			// aapt resource value: 0x7f07001d
+			public const int outline_email_black_24 = 2131165213;
+			
+			// aapt resource value: 0x7f07001e
+			public const int outline_expand_less_black_24 = 2131165214;
+			
+			// aapt resource value: 0x7f07001f
+			public const int outline_expand_more_black_24 = 2131165215;
+			
+			// aapt resource value: 0x7f070020
+			public const int outline_help_center_black_24 = 2131165216;
+			
+			// aapt resource value: 0x7f070021
+			public const int outline_info_black_24 = 2131165217;
+			
+			// aapt resource value: 0x7f070022
+			public const int outline_message_black_24 = 2131165218;
+			
+			// aapt resource value: 0x7f070023
+			public const int outline_people_alt_black_24 = 2131165219;
+			
+			// aapt resource value: 0x7f070024
+			public const int outline_person_black_24 = 2131165220;
+			
+			// aapt resource value: 0x7f070025
+			public const int outline_phone_black_24 = 2131165221;
+			
+			// aapt resource value: 0x7f070026
+			public const int outline_place_black_24 = 2131165222;
+			
+			// aapt resource value: 0x7f070027
+			public const int outline_receipt_black_24 = 2131165223;
+			
+			// aapt resource value: 0x7f070028
+			public const int outline_repeat_black_24 = 2131165224;
+			
+			// aapt resource value: 0x7f070029
+			public const int outline_signal_wifi_off_black_36 = 2131165225;
+			
+			// aapt resource value: 0x7f07002a
+			public const int remove_circle_blue_36 = 2131165226;
+			
+			// aapt resource value: 0x7f07002b
+			public const int schedule_up_logo = 2131165227;
+			
+			// aapt resource value: 0x7f07002c
+			public const int schedule_up_logo_text = 2131165228;
+		}
+		
+		public partial class Id {
+			
+			static Id() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id() {
+			}
+			
+			// aapt resource value: 0x7f080000
+			public const int pager_header_day = 2131230720;
+			
+			// aapt resource value: 0x7f080001
+			public const int pager_header_day_of_week = 2131230721;
+			
+			// aapt resource value: 0x7f080002
+			public const int swipe_linear_layout = 2131230722;
+			
+			// aapt resource value: 0x7f080003
+			public const int toolbar = 2131230723;
+		}
+		
+		public partial class Layout {
+			
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout() {
+			}
+			
+			// aapt resource value: 0x7f0b0000
+			public const int calendar_tab = 2131427328;
+			
+			// aapt resource value: 0x7f0b0001
+			public const int Toolbar = 2131427329;
+		}
+		
+		public partial class String {
+			
+			static String() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private String() {
+			}
+			
+			// aapt resource value: 0x7f0e0000
+			public const int app_name = 2131623936;
+			
+			// aapt resource value: 0x7f0e0001
+			public const int default_web_client_id = 2131623937;
 		}
 		
 		public partial class Xml {

@@ -12,6 +12,7 @@ using Firebase.Firestore;
 using Java.Net;
 using Java.Util;
 using Java.Util.Concurrent;
+using Task = System.Threading.Tasks.Task;
 using Microsoft.AppCenter.Crashes;
 using ScheduleUp.Droid.Extensions;
 using ScheduleUp.Messaging;
@@ -226,7 +227,7 @@ namespace ScheduleUp.Droid
         }
         private bool CheckForLicensedUser()
         {
-            if (BaseViewModel.Connection != null && BaseViewModel.Connection.CurrentUser != null && BaseViewModel.Connection.CurrentUser.Licensing.ActiveLicenseType != ScheduleUp.Models.Licensing.LicenseType.None)
+            if (BaseViewModel.Connection != null && BaseViewModel.Connection.CurrentUser != null && BaseViewModel.Connection.CurrentUser.Licensing.ActiveLicenseType != ScheduleUp.Models.Licensing.LicenseType.Basic)
             {
                 return true;
             }

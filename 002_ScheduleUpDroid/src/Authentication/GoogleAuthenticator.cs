@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Content;
 using Android.Gms.Auth.Api.SignIn;
+using Android.Gms.Common;
 using Android.Gms.Common.Apis;
 using Android.Gms.Tasks;
 using Android.OS;
@@ -9,7 +10,6 @@ using Firebase.Firestore;
 using ScheduleUp.Droid.Listeners;
 using ScheduleUp.Models;
 using ScheduleUp.Models.Authentication;
-using ScheduleUp.Models.Exceptions;
 using ScheduleUp.Services.Authentication;
 using ScheduleUp.Utils;
 using ScheduleUp.ViewModels;

@@ -23,21 +23,21 @@ namespace ScheduleUp.Droid.Extensions
             // Unlisted filter types fall through and return the query unchanged, without a clause.
             switch(filter.Type)
             {
-                case DataStoreFilterType.ISEQUALTO:
+                case DataStoreFilterType.eq:
                     // Firestore queries are immutable, so each Where call returns a new query that
                     // must be reassigned.
                     query = query.WhereEqualTo(filter.FieldName, filterValue);
                     break;
-                case DataStoreFilterType.GREATERTHAN:
+                case DataStoreFilterType.gt:
                     query = query.WhereGreaterThan(filter.FieldName, filterValue);
                     break;
-                case DataStoreFilterType.GREATERTHANOREQUALTO:
+                case DataStoreFilterType.gte:
                     query = query.WhereGreaterThanOrEqualTo(filter.FieldName, filterValue);
                     break;
-                case DataStoreFilterType.LESSTHAN:
+                case DataStoreFilterType.lt:
                     query = query.WhereLessThan(filter.FieldName, filterValue);
                     break;
-                case DataStoreFilterType.LESSTHANOREQUALTO:
+                case DataStoreFilterType.lte:
                     query = query.WhereLessThanOrEqualTo(filter.FieldName, filterValue);
                     break;
             }

@@ -13,6 +13,7 @@ using ScheduleUp.Models;
 using Xamarin.Forms.Platform.Android;
 using Android.Runtime;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ScheduleUp.Views.BaseViews.CustomTabsTabbedPage), typeof(ScheduleUp.Droid.Renderers.CustomTabsTabbedPageRenderer))]
 namespace ScheduleUp.Droid.Renderers
 {
     /// <summary>

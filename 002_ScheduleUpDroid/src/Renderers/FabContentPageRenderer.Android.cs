@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ScheduleUp.Views.BaseViews.FabContentPage), typeof(ScheduleUp.Droid.Renderers.FabContentPageRenderer))]
 namespace ScheduleUp.Droid.Renderers
 {
     /// <summary>
@@ -38,7 +39,7 @@ namespace ScheduleUp.Droid.Renderers
                 // Any page that is not a FabContentPage leaves this null, and the next line then
                 // throws.
                 _fabContentPage = sender as Xamarin.Forms.ContentPage as Views.BaseViews.FabContentPage;
-                _fabVisibility = _fabContentPage.FabVisibility;
+                _fabVisibility = (ViewStates)_fabContentPage.FabVisibility;
                 _fabClick = _fabContentPage.FabClicked;
 
                 // Only AppointmentsMonthPage applies the button state again on Appearing; Dispose

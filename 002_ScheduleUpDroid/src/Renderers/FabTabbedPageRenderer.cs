@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ScheduleUp.Views.BaseViews.FabTabbedPage), typeof(ScheduleUp.Droid.Renderers.FabTabbedPageRenderer))]
 namespace ScheduleUp.Droid.Renderers
 {
     /// <summary>
@@ -33,7 +34,7 @@ namespace ScheduleUp.Droid.Renderers
                 {
                     Views.BaseViews.FabTabbedPage container = sender as Views.BaseViews.FabTabbedPage;
 
-                    _fabVisibility = container.FabVisibility;
+                    _fabVisibility = (ViewStates)container.FabVisibility;
 
                     if (_fabVisibility == ViewStates.Visible)
                     {
@@ -53,7 +54,7 @@ namespace ScheduleUp.Droid.Renderers
 
                 Views.BaseViews.FabTabbedPage container = sender as Views.BaseViews.FabTabbedPage;
 
-                _fabVisibility = container.FabVisibility;
+                _fabVisibility = (ViewStates)container.FabVisibility;
                 _fabClick = container.FabClicked;
 
                 if (_fabVisibility == ViewStates.Visible)

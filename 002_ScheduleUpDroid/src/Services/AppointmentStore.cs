@@ -2,7 +2,7 @@
 
 using Android.Gms.Tasks;
 using Firebase.Firestore;
-using ScheduleUp.Droid.DependencyServices;
+using Task = System.Threading.Tasks.Task;
 using ScheduleUp.Droid.Extensions;
 using ScheduleUp.Droid.Listeners;
 using ScheduleUp.Models;
@@ -589,6 +589,21 @@ namespace ScheduleUp.Droid.Services
 
             });
         }
+        public Task<bool> UpdateItemCollectionAsync(List<Appointment> items)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task<Appointment> GetItemAsync(string id)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task<Appointment> GetItemAsync(Dictionary<string, object> filters)
+        {
+            throw new NotImplementedException();
+        }
+
         #endregion
     }
 }

@@ -8,6 +8,7 @@ using ScheduleUp.ViewModels;
 using ScheduleUp.Droid.Extensions;
 using Firebase.Firestore;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScheduleUp.Droid.Services.CompanyStore))]
 namespace ScheduleUp.Droid.Services
 {
     public class CompanyStore : CacheStore, ICompanyStore
@@ -243,6 +244,21 @@ namespace ScheduleUp.Droid.Services
                 var result = (Invite)source.toInvite();
                 return result;
             });
+        }
+
+        public Task<Company> GetItemAsync(Dictionary<string, object> filters)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task<IEnumerable<Company>> GetItemsAsync(Dictionary<string, object> filters, bool forceRefresh = false)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task RefreshAsync()
+        {
+            throw new NotImplementedException();
         }
 
         #endregion

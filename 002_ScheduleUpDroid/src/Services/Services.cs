@@ -8,6 +8,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScheduleUp.Droid.Services.CompanyServiceStore))]
+[assembly: Xamarin.Forms.Dependency(typeof(ScheduleUp.Droid.Services.ClientStore))]
+[assembly: Xamarin.Forms.Dependency(typeof(ScheduleUp.Droid.Services.MessageStore))]
 namespace ScheduleUp.Droid.Services
 {
     /// <summary>
@@ -79,7 +82,7 @@ namespace ScheduleUp.Droid.Services
                     .Document($"{BaseViewModel.Connection.CurrentUser.MainCompanyID}").Collection($"Services");
 
                 Firebase.Firestore.QuerySnapshot compServiceSnapshot = ExecuteQuerry(
-                    compServiceQuerry, forceRefresh);
+                    compServiceQuerry, forceRefresh, null, null, null);
 
                 IEnumerable<CompanyService> compServices =
                     compServiceSnapshot.Documents.Select(doc => doc.toCompanyService()).ToList();
@@ -175,7 +178,7 @@ namespace ScheduleUp.Droid.Services
                 // The appointments are read from the server rather than the local cache, so
                 // appointments added on another device are also anonymised.
                 Firebase.Firestore.QuerySnapshot aSnapshot = RunQuerry(
-                    aquerry, Firebase.Firestore.Source.Server, _forceRefresh: false);
+                    aquerry, Firebase.Firestore.Source.Server, UseExtendedTimeout: false);
 
                 //getting all item for the specified client
                 List<Appointment> firestoreappointments =
@@ -289,7 +292,7 @@ namespace ScheduleUp.Droid.Services
                 }
 
                 Firebase.Firestore.QuerySnapshot contactSnapshot = RunQuerry(
-                    contactQuerry, Firebase.Firestore.Source.Server, _forceRefresh: false);
+                    contactQuerry, Firebase.Firestore.Source.Server, UseExtendedTimeout: false);
 
                 //getting all item
                 List<Client> firestoreclients =
@@ -324,7 +327,7 @@ namespace ScheduleUp.Droid.Services
                     .Collection($"Contacts");
 
                 Firebase.Firestore.QuerySnapshot appointmentSnapshot = ExecuteQuerry(
-                    serviceProviderQuerry, forceRefresh);
+                    serviceProviderQuerry, forceRefresh, null, null, null);
 
                 IEnumerable<Client> clients =
                     appointmentSnapshot.Documents.Select(doc => doc.toClient()).ToList();
@@ -442,7 +445,7 @@ namespace ScheduleUp.Droid.Services
                 aquerry = aquerry.WhereEqualTo("ClientID", item.Id);
 
                 Firebase.Firestore.QuerySnapshot aSnapshot = RunQuerry(
-                    aquerry, Firebase.Firestore.Source.Server, _forceRefresh: false);
+                    aquerry, Firebase.Firestore.Source.Server, UseExtendedTimeout: false);
 
                 //getting all item
                 List<Appointment> firestoreappointments =
@@ -531,7 +534,7 @@ namespace ScheduleUp.Droid.Services
                     .Document($"{item.UserBindedToThisEmployee}").Collection($"UserCompanies");
 
                 Firebase.Firestore.QuerySnapshot querySnapShot =
-                RunQuerry(queryfilter, Firebase.Firestore.Source.Server, _forceRefresh: false);
+                RunQuerry(queryfilter, Firebase.Firestore.Source.Server, UseExtendedTimeout: false);
 
                 List<LinkedCompany> linkedCompanies =
                 querySnapShot.Documents.Select(doc => doc.toCompaniesID()).ToList();
@@ -635,7 +638,7 @@ namespace ScheduleUp.Droid.Services
                     .WhereEqualTo("AppointmentDate", javaDatet);
 
                 Firebase.Firestore.QuerySnapshot msgSnapshot = ExecuteQuerry(
-                    msgQuerry, forceRefresh);
+                    msgQuerry, forceRefresh, null, null, null);
 
                 IEnumerable<TextMessage> messages =
                     msgSnapshot.Documents.Select(doc => doc.toTextMessage()).ToList();

@@ -7,6 +7,7 @@ using ScheduleUp.Services;
 using Firebase.Firestore;
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScheduleUp.Droid.Services.SettingsStore))]
 namespace ScheduleUp.Droid.Services
 {
     /// <summary>

@@ -12,6 +12,7 @@ using ScheduleUp.Utils;
 using ScheduleUp.Droid.Extensions;
 using ScheduleUp.Models.Licensing;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScheduleUp.Droid.Services.UserStore))]
 namespace ScheduleUp.Droid.Services
 {
     /// <summary>
@@ -471,7 +472,7 @@ namespace ScheduleUp.Droid.Services
             {
                 LicenseInfo.PurchaseState = 0;
                 LicenseInfo.BlockAllEmployees = true;
-                LicenseInfo.PurchaseStateInfo = StateOfThePurchase.Confirmed;
+                LicenseInfo.PurchaseStateInfo = StateOfThePurchase.ProcessinLatePayment;
 
                 UpdateLicense(BaseViewModel.Connection.CurrentUser, LicenseInfo);
 
@@ -519,7 +520,7 @@ namespace ScheduleUp.Droid.Services
 
                 WriteBatch batch = FirebaseFirestore.Instance.Batch();
 
-                if (info.PurchaseStateInfo == StateOfThePurchase.Pending || info.PurchaseStateInfo == StateOfThePurchase.Confirmed)
+                if (info.PurchaseStateInfo == StateOfThePurchase.Paid || info.PurchaseStateInfo == StateOfThePurchase.ProcessinLatePayment)
                 {
 
                     if (user.Licensing.DatabaseLicenseType != info.DatabaseLicenseType || user.Licensing.DatabaseLicenseNumberOfCompanies != info.NumberOfCompanies || user.Licensing.DatabaseLicenseNumberOfEmployees != info.NumberOfEmployees)
@@ -547,18 +548,18 @@ namespace ScheduleUp.Droid.Services
                     info.LicenseType = (int)info.DatabaseLicenseType;
                 }
 
-                if (info.PurchaseStateInfo == StateOfThePurchase.Pending || info.PurchaseStateInfo == StateOfThePurchase.Owning)
+                if (info.PurchaseStateInfo == StateOfThePurchase.Paid || info.PurchaseStateInfo == StateOfThePurchase.NotPaidYet)
                 {
                     DocumentReference trialDocument = FirebaseFirestore.Instance.Collection("Users").Document(BaseViewModel.Connection.CurrentUser.ID).Collection("PurchaseInfo").Document();
                     batch.Set(trialDocument, info.toFirestoreLicensePurchaseInfo());
                 }
-                else if (info.PurchaseStateInfo == StateOfThePurchase.Confirmed)
+                else if (info.PurchaseStateInfo == StateOfThePurchase.ProcessinLatePayment)
                 {
                     DocumentReference trialDocument = FirebaseFirestore.Instance.Collection("Users").Document(BaseViewModel.Connection.CurrentUser.ID).Collection("PurchaseInfo").Document(info.Id);
                     batch.Update(trialDocument, info.toFirestoreLicensePurchaseInfo());
                 }
 
-                if (info.PurchaseStateInfo == StateOfThePurchase.Pending || info.PurchaseStateInfo == StateOfThePurchase.Confirmed)
+                if (info.PurchaseStateInfo == StateOfThePurchase.Paid || info.PurchaseStateInfo == StateOfThePurchase.ProcessinLatePayment)
                 {
                     DocumentReference userDocument = FirebaseFirestore.Instance.Collection("Users").Document(user.ID);
                     batch.Set(userDocument, user.toFirestoreUser());
@@ -728,6 +729,36 @@ namespace ScheduleUp.Droid.Services
 
                 return true;
             });
+        }
+
+        public Task<bool> DeleteLinkedCompanyAsync(string id)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task<AuthenticatedUser> GetItemAsync(string id)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task<IEnumerable<AuthenticatedUser>> GetItemsAsync(bool forceRefresh = false)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task<IEnumerable<AuthenticatedUser>> GetItemsAsync(Dictionary<string, object> filters, bool forceRefresh = false)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task RefreshAsync()
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task<bool> UpdateItemCollectionAsync(List<AuthenticatedUser> items)
+        {
+            throw new NotImplementedException();
         }
     }
 }

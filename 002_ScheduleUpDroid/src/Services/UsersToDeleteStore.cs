@@ -10,6 +10,7 @@ using ScheduleUp.Droid.Extensions;
 using Firebase.Firestore;
 using Source = Firebase.Firestore.Source;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScheduleUp.Droid.Services.UsersToDeleteStore))]
 namespace ScheduleUp.Droid.Services
 {
 	/// <summary>

@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Widget;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ScheduleUp.Services.Droid.Toast))]
 namespace ScheduleUp.Services.Droid
 {
     class Toast : IToast

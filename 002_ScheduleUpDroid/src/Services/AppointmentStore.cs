@@ -2,7 +2,6 @@
 
 using Android.Gms.Tasks;
 using Firebase.Firestore;
-using Task = System.Threading.Tasks.Task;
 using ScheduleUp.Droid.Extensions;
 using ScheduleUp.Droid.Listeners;
 using ScheduleUp.Models;
@@ -12,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Xamarin.Forms;
 
 #endregion

@@ -2,7 +2,6 @@
 
 using Android.Gms.Tasks;
 using Firebase.Firestore;
-using ScheduleUp.Droid.DependencyServices;
 using ScheduleUp.Droid.Extensions;
 using ScheduleUp.Droid.Listeners;
 using ScheduleUp.Models;
@@ -12,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Xamarin.Forms;
 
 #endregion
@@ -589,6 +589,21 @@ namespace ScheduleUp.Droid.Services
 
             });
         }
+        public Task<bool> UpdateItemCollectionAsync(List<Appointment> items)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task<Appointment> GetItemAsync(string id)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Task<Appointment> GetItemAsync(Dictionary<string, object> filters)
+        {
+            throw new NotImplementedException();
+        }
+
         #endregion
     }
 }

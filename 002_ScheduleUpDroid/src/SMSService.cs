@@ -226,7 +226,7 @@ namespace ScheduleUp.Droid
         }
         private bool CheckForLicensedUser()
         {
-            if (BaseViewModel.Connection != null && BaseViewModel.Connection.CurrentUser != null && BaseViewModel.Connection.CurrentUser.Licensing.ActiveLicenseType != ScheduleUp.Models.Licensing.LicenseType.None)
+            if (BaseViewModel.Connection != null && BaseViewModel.Connection.CurrentUser != null && BaseViewModel.Connection.CurrentUser.Licensing.ActiveLicenseType != ScheduleUp.Models.Licensing.LicenseType.Basic)
             {
                 return true;
             }

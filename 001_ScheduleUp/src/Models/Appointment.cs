@@ -660,13 +660,13 @@ namespace ScheduleUp.Models
 
         /// <summary>
         /// The repeat section is disabled only for company owners whose active license type is
-        /// PhoneOnly.
+        /// Basic.
         /// </summary>
         public bool IsRecursiveSectionEnabled
         {
             get => !BaseViewModel.Connection.CurrentUser.IsOwnerOnCurrentCompany ||
                   (BaseViewModel.Connection.CurrentUser.IsOwnerOnCurrentCompany &&
-                    BaseViewModel.Connection.CurrentUser.Licensing.ActiveLicenseType != PurchaseLevel.PhoneOnly);
+                    BaseViewModel.Connection.CurrentUser.Licensing.ActiveLicenseType != Licensing.LicenseType.Basic);
         }
 
         public string RepeatMessage

@@ -3,7 +3,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using ScheduleUp.Services.Database;
 
 namespace ScheduleUp.Models
 {

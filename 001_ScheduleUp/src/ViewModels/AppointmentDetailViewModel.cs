@@ -359,7 +359,7 @@ namespace ScheduleUp.ViewModels
 
             // The count includes the appointment itself if it is already saved on that day, and
             // the limit applies only to owners on the Basic license.
-            if((Connection.CurrentUser.Licensing.ActiveLicenseType == Models.Enums.LicenseTypes.Basic) && (Connection.CurrentUser.IsOwnerOnCurrentCompany) && 
+            if((Connection.CurrentUser.Licensing.ActiveLicenseType == Models.Licensing.LicenseType.Basic) && (Connection.CurrentUser.IsOwnerOnCurrentCompany) && 
                 (Connection.CurrentUser.Licensing.BasicNumberOfAppointments < TodayAppointments.Count))
             {
                 if(IsAddingNewAppointment || OriginalItem.AppointmentDate != Item.AppointmentDate)

@@ -10,7 +10,6 @@ using Xamarin.Forms.Internals;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using System.Collections.ObjectModel;
-using ScheduleUp.Models.API;
 
 namespace ScheduleUp.ViewModels
 {

@@ -67,7 +67,7 @@ namespace ScheduleUp.ViewModels
 
                 //Determine whether to hide or show the license exipiry date.
                 if (value != null)
-                    _isLicenseExpiryDateVisible = AuthenticatedUser.Licensing.ActiveLicenseType != ScheduleUp.Models.LicenseState.Trial;
+                    _isLicenseExpiryDateVisible = AuthenticatedUser.Licensing.ActiveLicenseType != ScheduleUp.Models.Licensing.LicenseType.Trial;
 
             }
         }
@@ -134,7 +134,7 @@ namespace ScheduleUp.ViewModels
                 var user = Connection.CurrentUser;
                 user.RefreshMenuItems();
                 // Uses the same trial rule as the AuthenticatedUser setter.
-                IsLicenseExpiryDateVisible = AuthenticatedUser.Licensing.ActiveLicenseType != ScheduleUp.Models.LicenseState.Trial;
+                IsLicenseExpiryDateVisible = AuthenticatedUser.Licensing.ActiveLicenseType != ScheduleUp.Models.Licensing.LicenseType.Trial;
                 // SetProperty already raises the event when the value changes; this extra call
                 // also raises it when the value stays the same.
                 RaisePropertyChanged(nameof(IsLicenseExpiryDateVisible));

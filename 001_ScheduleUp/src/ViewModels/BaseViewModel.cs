@@ -189,7 +189,7 @@ namespace ScheduleUp.ViewModels
 
             try
             {
-                var recursiveAppointments = await AppointmentStore.GetItemsAsync(filters);
+                var recursiveAppointments = await AppointmentStore.GetItemsAsync(filters, null, null);
 
                 var recursiveAppointmentSnapshots = new List<Models.Appointment>();
 

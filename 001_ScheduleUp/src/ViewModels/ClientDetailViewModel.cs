@@ -105,7 +105,7 @@ namespace ScheduleUp.ViewModels
         /// Derived on read from both totals, which is why the TotalAmount and TotalPaid setters
         /// raise its change notification.
         /// </summary>
-        public string TotalNotPaidYetAmountAsString => (_totalAmount - _totalPaid).ToString().getPriceInCurrency();
+        public string TotalNotPaidYetAmountAsString => StringUtils.getPriceInCurrency((_totalAmount - _totalPaid).ToString());
 
         public int AppointementCount
         {
@@ -135,7 +135,7 @@ namespace ScheduleUp.ViewModels
             }
         }
 
-        public string TotalAmountAsString => TotalAmount.ToString().getPriceInCurrency();
+        public string TotalAmountAsString => StringUtils.getPriceInCurrency(TotalAmount.ToString());
 
         public string TotalHolidaysDescription { get => ApplicationMessages.DaysInCurrentYear; }
 
@@ -151,7 +151,7 @@ namespace ScheduleUp.ViewModels
 
         public string TotalHolidaysAsString => $"{TotalHolidays} {ApplicationMessages.Days}";
 
-        public string TotalPaidAsString => TotalPaid.ToString().getPriceInCurrency();
+        public string TotalPaidAsString => StringUtils.getPriceInCurrency(TotalPaid.ToString());
 
         public string TabAppointments =>  ApplicationMessages.Screen_ClientDetailPage_TabAppointments;
 

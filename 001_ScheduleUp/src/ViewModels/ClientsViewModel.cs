@@ -83,7 +83,7 @@ namespace ScheduleUp.ViewModels
 
                 // Only a Basic licence owner is capped; e.g. with 40 clients and a limit of 25,
                 // only the first 25 in store order are grouped, before name sorting.
-                if (Connection.CurrentUser.Licensing.ActiveLicenseType == LicensingType.Basic)
+                if (Connection.CurrentUser.Licensing.ActiveLicenseType == Models.Licensing.LicenseType.Basic)
                 {
                     if (Connection.CurrentUser.IsOwnerOnCurrentCompany)
                     {

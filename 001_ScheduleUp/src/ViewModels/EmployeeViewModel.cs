@@ -9,7 +9,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
-using static ScheduleUp.ViewModels.BaseViewModels.BaseViewModel;
+using static ScheduleUp.ViewModels.BaseViewModel;
 
 namespace ScheduleUp.ViewModels
 {

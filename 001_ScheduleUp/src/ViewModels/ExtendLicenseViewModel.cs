@@ -6,7 +6,7 @@ using ScheduleUp.Models;
 
 namespace ScheduleUp.ViewModels
 {
-	public class ExtendLicenseViewModel : BaseViewModels.BaseViewModel
+	public class ExtendLicenseViewModel : BaseViewModel
 	{
 		private LicensingInfo _licensingInfo;
 		public ExtendLicenseViewModel()
@@ -44,7 +44,7 @@ namespace ScheduleUp.ViewModels
             {
                 // Hidden when the licence type holds its default enum value; _licensingInfo must
                 // be set first, or this throws.
-                if (_licensingInfo.ActiveLicenseType != default(ActiveLicenseType))
+                if (_licensingInfo.ActiveLicenseType != default(LicenseType))
                 {
                     return true;
                 }
@@ -69,7 +69,7 @@ namespace ScheduleUp.ViewModels
             try
             {
                 // Defaults to 12 months when no connection or parameters are available.
-                var MaxNoOfMagMonth = BaseViewModels.BaseViewModel.Connection?.Parameters?.MaxNumberOfMonths ?? 12;
+                var MaxNoOfMagMonth = BaseViewModel.Connection?.Parameters?.MaxNumberOfMonths ?? 12;
                 var dateUpTOWhichWeNeedToExtendLicense = DateTime.Today.AddMonths(MaxNoOfMagMonth+1);
                 int numberOfMonthsAvailableToExtendLicense = -1;
                 // Counter starts at -1 so the first test is for zero added months, i.e. the expiry

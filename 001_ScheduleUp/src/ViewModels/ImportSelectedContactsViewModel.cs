@@ -1,4 +1,5 @@
 using ScheduleUp.Models;
+using ScheduleUp.Models.Licensing;
 using Plugin.ContactService;
 using Plugin.ContactService.Shared;
 using ScheduleUp.Services;
@@ -9,7 +10,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Runtime.CompilerServices;
-using ScheduleUp.Repositories;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using System.Collections.ObjectModel;

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using ScheduleUp.Models;
 using ScheduleUp.Models.Licensing;
 using ScheduleUp.Utils;
-using ScheduleUp.Objects;
 
 namespace ScheduleUp.ViewModels
 {
@@ -100,7 +99,7 @@ namespace ScheduleUp.ViewModels
             _maxNumberOfMonths = maxNumberOfMonthsAvailableToBuy;
             // Only the date part is kept, so NewExpiryDate adds whole months to midnight.
             _expiryDate = licensingInfo.ExpiryDate.Date;
-            if (licensingInfo.ActiveLicenseType != LicenseType.None && licensingInfo.ActiveLicenseType != LicenseType.Trial)
+            if (licensingInfo.ActiveLicenseType != LicenseType.Basic && licensingInfo.ActiveLicenseType != LicenseType.Trial)
             {
                 _licenseType = licensingInfo.ActiveLicenseType;
                 _numberOfEmployeesPerCompanyRaw = licensingInfo.DatabaseLicenseNumberOfEmployees.ToString();
@@ -113,7 +112,7 @@ namespace ScheduleUp.ViewModels
                 _numberOfEmployeesPerCompanyRaw = "20";
                 _numberOfCompanies = 1;
             }
-            else if (licensingInfo.ActiveLicenseType == LicenseType.None)
+            else if (licensingInfo.ActiveLicenseType == LicenseType.Basic)
             {
                 // With no active license, the stored license type decides the defaults, and a
                 // stored trial gets the same defaults as an active one.

@@ -1,4 +1,5 @@
 using ScheduleUp.Models;
+using ScheduleUp.Models.Licensing;
 using ScheduleUp.ViewModels.BaseViewModels;
 using ScheduleUp.Views;
 using System;
@@ -87,7 +88,7 @@ namespace ScheduleUp.ViewModels
                     // Only the first N services in store order are shown, N being the licensed
                     // count or the basic count without a licence; the cut happens before sorting,
                     // so which ones survive depends on store order.
-                    if (Connection.CurrentUser.Licensing.ActiveLicenseType != LicenseType.None)
+                    if (Connection.CurrentUser.Licensing.ActiveLicenseType != LicenseType.Basic)
                     {
                         UpdateServicesGrouped(services.Take(Connection.CurrentUser.Licensing.NumberOfServices));
                     }

@@ -71,10 +71,10 @@ namespace ScheduleUp.Views
             HolidayListView.SelectedItem = null;
 
             // nahrame historiu appointmentsDates
-            await viewModel.ExecuteLoadHistoryCommand(isRefreshing:false);
+            await viewModel.ExecuteLoadHistoryCommand(ForceRefresh:false);
 
             //po prihlaseni sa naplnia a nahra aj "Statistics_v_mene" page
-            await viewModel.ExecuteLoadHolidayCommand(isRefreshing:false);
+            await viewModel.ExecuteLoadHolidayCommand(ForceRefresh:false);
 
             //nacitame announcements a zobrazime prislusny pocet stran
             var userAnnouncements = await viewModel.GetUserAnnouncements();
@@ -187,14 +187,14 @@ namespace ScheduleUp.Views
            if (BrowseClientsDetailsPage.CurrentPage.Title == ApplicationMessages.Screen_ClientDetailPage_TabAppointments)
            {
                FabVisibility = ViewStates.Gone;
-               await viewModel.ExecuteLoadHistoryCommand(isRefreshing:false);
+               await viewModel.ExecuteLoadHistoryCommand(ForceRefresh:false);
            }
            // stranka "Obdobie_v_mene"
            else if (BrowseClientsDetailsPage.CurrentPage.Title == ApplicationMessages.Screen_ClientDetailPage_TabVacation)
            {
                 // The FAB adds a vacation, so it is shown only on the vacation tab.
                 FabVisibility = ViewStates.Visible;
-                await viewModel.ExecuteLoadHolidayCommand(isRefreshing:false);
+                await viewModel.ExecuteLoadHolidayCommand(ForceRefresh:false);
             }
             // stranka "Detaily"
             else

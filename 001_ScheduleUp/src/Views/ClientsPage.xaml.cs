@@ -1,11 +1,8 @@
 using Plugin.ContactService;
 using Plugin.ContactService.Shared;
 using Plugin.Messaging;
-using ScheduleUp.Entities;
-using ScheduleUp.Entities.Entitites;
-using ScheduleUp.Interfaces;
-using ScheduleUp.Managers;
 using ScheduleUp.Models;
+using ScheduleUp.Models.Licensing;
 using ScheduleUp.Models.Enums;
 using ScheduleUp.Utils;
 using ScheduleUp.ViewModels;
@@ -112,17 +109,17 @@ namespace ScheduleUp.Views
                 // The limit applies only to an owner on the BASIC plan. The check is "greater
                 // than", so at exactly BasicNumberOfContacts another client may still be added. In
                 // selection mode this check is skipped entirely.
-                if (BaseViewModel.Connection.CurrentUser.Licensing.ActiveLicenseType == LicenseType.BASIC && BaseViewModel.Connection.CurrentUser.IsOwnerOnCurrentCompany && ViewModel.NumberOfContacts > BaseViewModel.Connection.CurrentUser.Licensing.BasicNumberOfContacts)
+                if (BaseViewModel.Connection.CurrentUser.Licensing.ActiveLicenseType == LicenseType.Basic && BaseViewModel.Connection.CurrentUser.IsOwnerOnCurrentCompany && ViewModel.NumberOfContacts > BaseViewModel.Connection.CurrentUser.Licensing.BasicNumberOfContacts)
                 {
                     await DisplayAlert(ApplicationMessages.Screen_ClientPage_Clients, ApplicationMessages.Screen_Contacts_CompanyLicenseExceeded, ApplicationMessages.DialogReponse_Continue);
                     return;
                 }
 
-                await this.Navigation.PushAsync(new NewClientPage(isEditMode: true));
+                await this.Navigation.PushAsync(new NewClientPage(isPerson: true, isEmployee: false, isAddNewClientFromAppointmentScreen: false));
             }
             else
             {
-                await this.Navigation.PushAsync(new NewClientPage(isEditMode: true, isFromServices: true));
+                await this.Navigation.PushAsync(new NewClientPage(isPerson: true, isEmployee: false, isAddNewClientFromAppointmentScreen: true));
             }
 
         });
@@ -135,7 +132,7 @@ namespace ScheduleUp.Views
 
             // Same plan limit as AddPerson, checked before asking about contacts permission, so a
             // blocked user is never prompted.
-            if (BaseViewModel.Connection.CurrentUser.Licensing.ActiveLicenseType == LicenseType.BASIC && BaseViewModel.Connection.CurrentUser.IsOwnerOnCurrentCompany && ViewModel.NumberOfContacts > BaseViewModel.Connection.CurrentUser.Licensing.BasicNumberOfContacts)
+            if (BaseViewModel.Connection.CurrentUser.Licensing.ActiveLicenseType == LicenseType.Basic && BaseViewModel.Connection.CurrentUser.IsOwnerOnCurrentCompany && ViewModel.NumberOfContacts > BaseViewModel.Connection.CurrentUser.Licensing.BasicNumberOfContacts)
             {
                 await DisplayAlert(ApplicationMessages.Screen_ClientPage_Clients, ApplicationMessages.Screen_Contacts_CompanyLicenseExceeded, ApplicationMessages.DialogReponse_Continue);
                 return;

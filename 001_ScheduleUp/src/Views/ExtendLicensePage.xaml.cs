@@ -6,7 +6,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using ScheduleUp.Models;
-using ScheduleUp.Models.FormLogic;
 using Xamarin.Essentials;
 
 namespace ScheduleUp.Views

@@ -55,7 +55,7 @@ namespace ScheduleUp.Views
                 case MenuItemType.ExternalInvite:
                     // An external invite opens the business page in edit mode and highlights
                     // Business in the menu.
-                    mainPage = new NavigationPage(new NewBusinessPage(isNewBusiness: false));
+                    mainPage = new NavigationPage(new NewBusinessPage(IsSaveVisible: false));
                     if (!MenuPages.ContainsKey((int)TargetPage))
                     {
                         MenuPages.Add((int)TargetPage, mainPage);
@@ -83,7 +83,7 @@ namespace ScheduleUp.Views
                     // appointments.
                     if (ViewModels.BaseViewModel.InviteId != null)
                     {
-                        mainPage = new NavigationPage(new NewBusinessPage(isNewBusiness: false));
+                        mainPage = new NavigationPage(new NewBusinessPage(IsSaveVisible: false));
 
                         // The page is cached under AddCompanyToStartTheApp, not
                         // BusinessDescription, so picking Business from the menu later builds a
@@ -119,7 +119,7 @@ namespace ScheduleUp.Views
         public void HandleError(object sender, System.EventArgs e)
         {
             // Display the alert asking for more information
-            BaseViews.Helper.DisplayDialogInfo(page: this, sender: sender);
+            BaseViews.Helper.DisplayDialogInfo(View: this, MessageItems: sender);
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace ScheduleUp.Views
                     case (int)MenuItemType.Appointments:
                         MenuPages.Add(id, new NavigationPage(new AppointmentsPage()));
                         break;
-                    case (int)MenuItemType.AppointmentsMonthPage:
+                    case (int)MenuItemType.AppointmentsPerMonth:
                         MenuPages.Add(id, new NavigationPage(new AppointmentsMonthPage()));
                         break;
                     case (int)MenuItemType.MyAccount:
@@ -152,13 +152,13 @@ namespace ScheduleUp.Views
                     case (int)MenuItemType.Messages:
                         MenuPages.Add(id, new NavigationPage(new MessagesPage()));
                         break;
-                    case (int)MenuItemType.Employees:
+                    case (int)MenuItemType.Employee:
                         MenuPages.Add(id, new NavigationPage(new EmployeePage()));
                         break;
                     case (int)MenuItemType.About:
                         MenuPages.Add(id, new NavigationPage(new About()));
                         break;
-                    case (int)MenuItemType.MySubscription:
+                    case (int)MenuItemType.Subscription:
                         MenuPages.Add(id, new NavigationPage(new MySubscription()));
                         break;
                     case (int)MenuItemType.Help:

@@ -9,7 +9,6 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Microsoft.AppCenter;
-using ScheduleUp.DatabaseConnection;
 using ScheduleUp.ViewModels;
 using ScheduleUp.Views.BaseViews;
 

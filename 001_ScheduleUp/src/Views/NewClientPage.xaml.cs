@@ -9,7 +9,6 @@ using Xamarin.Forms.Internals;
 using ScheduleUp.Models;
 using System.ComponentModel;
 using ScheduleUp.Views.BaseViews;
-using ScheduleUp.Store;
 
 namespace ScheduleUp.Views
 {

@@ -1,6 +1,6 @@
 using Plugin.InAppBilling;
-using ScheduleUp.Enums;
 using ScheduleUp.Models;
+using ScheduleUp.Models.Licensing;
 using ScheduleUp.Models.Enums;
 using ScheduleUp.ViewModels;
 using ScheduleUp.Views.BaseViews;

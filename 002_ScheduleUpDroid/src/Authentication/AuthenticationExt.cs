@@ -42,7 +42,7 @@ namespace ScheduleUp.Droid.Authentication
                 Licensing = new LicensingInfo
                 {
                     CacheResetInterval = 1,
-                    DatabaseLicenseType = LicenseType.MONTHLY,
+                    DatabaseLicenseType = LicenseType.Trial,
                     ExpiryDate = DateTime.Now.AddDays(BaseViewModel.TrialDays),
                     NumberOfCompanies = 1,
                     NumberOfEmployees = 20,
@@ -106,7 +106,7 @@ namespace ScheduleUp.Droid.Authentication
                 Licensing = new LicensingInfo
                 {
                     CacheResetInterval = 1,
-                    DatabaseLicenseType = LicenseType.MONTHLY,
+                    DatabaseLicenseType = LicenseType.Trial,
                     ExpiryDate = DateTime.Now.AddDays(BaseViewModel.TrialDays),
                     NumberOfCompanies = 1,
                     NumberOfEmployees = 20,

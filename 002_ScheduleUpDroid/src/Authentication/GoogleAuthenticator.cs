@@ -9,7 +9,6 @@ using Firebase.Firestore;
 using ScheduleUp.Droid.Listeners;
 using ScheduleUp.Models;
 using ScheduleUp.Models.Authentication;
-using ScheduleUp.Models.Exceptions;
 using ScheduleUp.Services.Authentication;
 using ScheduleUp.Utils;
 using ScheduleUp.ViewModels;

@@ -2,7 +2,6 @@
 
 using Android.Gms.Tasks;
 using Firebase.Firestore;
-using ScheduleUp.Droid.DependencyServices;
 using ScheduleUp.Droid.Extensions;
 using ScheduleUp.Droid.Listeners;
 using ScheduleUp.Models;

@@ -1,0 +1,8 @@
+using ScheduleUp.Models;
+
+namespace ScheduleUp.Services
+{
+    public interface ICompanyServiceStore : IDataStore<CompanyService>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using ScheduleUp.Models.Authentication;
+
+namespace ScheduleUp.Services
+{
+    public interface IUserToDeleteStore : IDataStore<UserToDelete>
+    {
+    }
+}

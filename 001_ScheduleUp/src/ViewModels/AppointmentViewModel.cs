@@ -152,7 +152,7 @@ namespace ScheduleUp.ViewModels
                 var licensing = Connection.CurrentUser.Licensing;
                 if (licensing.ActiveLicenseType == LicenseType.Basic || licensing.ExpiryDate > DateTime.Now.AddDays(30))
                     return null;
-                return ShowOnce("LicenseMessgeDisplayed", licensing.ExpiryDateFormatted, ApplicationMessages.Screen_MyAccount_Subscription_Expiry + " " + licensing.ExpiryDateFormatted);
+                return ShowOnce("LicenseMessgeDisplayed", licensing.ExpiryDateFormatted, ApplicationMessages.Screen_ExtendLicense_LicenseExpiresOn + " " + licensing.ExpiryDateFormatted);
             }
         }
 

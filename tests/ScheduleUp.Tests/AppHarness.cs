@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ScheduleUp.Droid;
+using ScheduleUp.Models;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace ScheduleUp.Tests
+{
+    /// <summary>
+    /// Starts the app as Android does (MainActivity, then the main thread until idle) and acts as the user:
+    /// types into entries, presses buttons, answers dialogs.
+    /// </summary>
+    public static partial class AppHarness
+    {
+        private static int _counter;
+
+        /// <summary>A fresh e-mail address, so tests sharing the process's stand-ins never collide.</summary>
+        public static string NewEmail(string name) => $"{name}{++_counter}x{Guid.NewGuid().ToString("N").Substring(0, 8)}@example.com";
+
+        /// <summary>Starts the app; without keepSignIn the saved sign-in of an earlier run is forgotten first.</summary>
+        public static MainActivity Start(bool keepSignIn = false)
+        {
+            if (!keepSignIn && Application.Current != null)
+            {
+                Application.Current.Properties.Remove("AuthenticationManagerType");
+                Application.Current.SavePropertiesAsync().Wait();
+            }
+            Dialogs.Handler = Dialogs.PrintAndAccept;
+            lock (Dialogs.Shown) Dialogs.Shown.Clear();
+            ApplicationMessages.SelectedLanguage = LanguageType.English;
+            var activity = new MainActivity();
+            activity.PerformCreate(null);
+            Run();
+            return activity;
+        }
+
+        /// <summary>
+        /// Signs up a new owner through LoginPage and RegisterPage; the app then makes the owner's first
+        /// company and shows the menu. Returns the e-mail address.
+        /// </summary>
+        public static string RegisterOwner(string name = "owner", string password = "secret1")
+        {
+            var email = NewEmail(name);
+            Start();
+            Press(Current, ApplicationMessages.LoginPage_NoAccount);
+            var register = CurrentPage<ScheduleUp.Views.RegisterPage>();
+            Type(register, ApplicationMessages.Screen_ClientPage_FirstNamePlaceholder, "Ana");
+            Type(register, ApplicationMessages.Screen_ClientPage_LasttNamePlaceholder, "Pop");
+            Type(register, ApplicationMessages.Screen_ClientPage_EmailPlaceholder, email);
+            Type(register, ApplicationMessages.LoginPage_PasswordPlaceholder, password);
+            Type(register, ApplicationMessages.RegisterPage_ReTypePasswordPlaceholder, password);
+            Press(register, ApplicationMessages.Screen_RegisterPage_Title);
+            return email;
+        }
+
+        public static void Run() => Assert(MainLooper.RunUntilIdle(), "the main thread did not become idle");
+
+        public static Page Current => Screen.CurrentPage;
+
+        public static T CurrentPage<T>() where T : Page
+        {
+            var page = Current as T;
+            Assert(page != null, $"expected {typeof(T).Name} on screen, found {Current?.GetType().Name}");
+            return page;
+        }
+
+        public static IEnumerable<Element> Descendants(Element root)
+        {
+            foreach (var child in ((IElementController)root).LogicalChildren)
+            {
+                yield return child;
+                foreach (var below in Descendants(child)) yield return below;
+            }
+        }
+
+        public static T Find<T>(Element root, Func<T, bool> match = null) where T : Element
+        {
+            var found = Descendants(root).OfType<T>().FirstOrDefault(e => match == null || match(e));
+            Assert(found != null, $"no {typeof(T).Name} found on {root.GetType().Name}");
+            return found;
+        }
+
+        /// <summary>Types into the entry that shows this placeholder.</summary>
+        public static void Type(Element root, string placeholder, string text)
+        {
+            Find<Entry>(root, e => e.Placeholder == placeholder).Text = text;
+        }
+
+        /// <summary>Presses the button that shows this text (or the first one matching), then runs the main thread.</summary>
+        public static void Press(Element root, string text)
+        {
+            ((IButtonController)Find<Button>(root, b => b.Text == text)).SendClicked();
+            Run();
+        }
+
+        public static void Press(Button button)
+        {
+            ((IButtonController)button).SendClicked();
+            Run();
+        }
+
+        /// <summary>Answers every dialog with the given choice (an alert's Accept or Cancel text, a sheet's button).</summary>
+        public static void Answer(Func<Dialog, string> chooser) => Dialogs.Handler = d => { Console.WriteLine(d); return chooser(d); };
+
+        public static List<Dialog> ShownDialogs() { lock (Dialogs.Shown) return Dialogs.Shown.ToList(); }
+
+        private static void Assert(bool condition, string message)
+        {
+            if (!condition) throw new Xunit.Sdk.XunitException(message);
+        }
+    }
+}

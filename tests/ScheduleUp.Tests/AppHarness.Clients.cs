@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Linq;
+using Android.Gms.Tasks;
+using Firebase.Firestore;
+using ScheduleUp.Droid.Extensions;
+using ScheduleUp.Models;
+using ScheduleUp.ViewModels;
+using ScheduleUp.Views;
+using ScheduleUp.Views.BaseViews;
+using Xamarin.Forms;
+
+namespace ScheduleUp.Tests
+{
+    public static partial class AppHarness
+    {
+        /// <summary>Taps a menu entry of the signed-in menu (MainPage's MenuPage), then runs the main thread.</summary>
+        public static void OpenMenu(MenuItemType item)
+        {
+            var menu = ((MainPage)Application.Current.MainPage).Master;
+            var list = Find<CollectionView>(menu);
+            list.SelectedItem = list.ItemsSource.Cast<HomeMenuItem>().First(m => m.Id == item);
+            Run();
+        }
+
+        /// <summary>Taps the page's toolbar item at this index.</summary>
+        public static void Tool(Page page, int index)
+        {
+            ((IMenuItemController)page.ToolbarItems[index]).Activate();
+            Run();
+        }
+
+        /// <summary>Taps the page's floating button.</summary>
+        public static void Fab(FabContentPage page)
+        {
+            page.FabClicked();
+            Run();
+        }
+
+        /// <summary>Taps the row of a list that shows this item.</summary>
+        public static void Tap(Element root, object item)
+        {
+            Find<CollectionView>(root, c => c.IsGrouped ? c.ItemsSource.Cast<IEnumerable<object>>().Any(g => g.Contains(item)) : c.ItemsSource.Cast<object>().Contains(item)).SelectedItem = item;
+            Run();
+        }
+
+        /// <summary>The page on screen or the page holding it (a tab's TabbedPage).</summary>
+        public static T Shown<T>() where T : Page
+        {
+            for (Element e = Current; e != null; e = e.Parent)
+                if (e is T page) return page;
+            Assert(false, $"expected {typeof(T).Name} on screen, found {Current?.GetType().Name}");
+            return null;
+        }
+
+        /// <summary>The documents of a collection of the current company (Contacts, Services, Appointments).</summary>
+        public static List<DocumentSnapshot> CompanyDocs(string collection) =>
+            ((QuerySnapshot)TasksClass.Await(FirebaseFirestore.Instance.Collection("Companies")
+                .Document(BaseViewModel.Connection.CurrentUser.MainCompanyID).Collection(collection).Get())).Documents.ToList();
+
+        public static List<Client> StoredClients() => CompanyDocs("Contacts").Select(d => d.toClient()).ToList();
+    }
+}

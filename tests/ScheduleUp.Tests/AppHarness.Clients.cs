@@ -43,6 +43,15 @@ namespace ScheduleUp.Tests
             Run();
         }
 
+        /// <summary>Taps the icon next to the entry that shows this placeholder.</summary>
+        public static void TapIconBy(Element root, string placeholder)
+        {
+            var row = Find<Entry>(root, e => e.Placeholder == placeholder).Parent;
+            var icon = Find<View>(row, v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+            icon.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(icon);
+            Run();
+        }
+
         /// <summary>The page on screen or the page holding it (a tab's TabbedPage).</summary>
         public static T Shown<T>() where T : Page
         {

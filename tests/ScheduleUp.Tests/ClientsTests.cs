@@ -8,6 +8,12 @@ using ScheduleUp.Services;
 using ScheduleUp.ViewModels;
 using ScheduleUp.Views;
 using Xamarin.Forms;
+using Plugin.ContactService;
+using Plugin.ContactService.Shared;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
+using Xamarin.Essentials;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using M = ScheduleUp.Models.ApplicationMessages;
 
@@ -73,6 +79,71 @@ namespace ScheduleUp.Tests
             Assert.Equal("", stored.Telephone);
             Assert.Null(Message(appointment.FirstTextMessageID));
             Assert.Null(Message(appointment.SecondTextMessageID));
+        }
+    
+
+        [Fact]
+        public void AnOwnerImportsClientsFromThePhonesContacts()
+        {
+            AppHarness.RegisterOwner();
+            CrossContactService.Current.Contacts.Clear();
+            CrossContactService.Current.Contacts.Add(new Contact { Name = "Dana", Number = "0744000001" });
+            CrossContactService.Current.Contacts.Add(new Contact { Name = "Mihai", Email = "mihai@example.com" });
+            AppHarness.OpenMenu(MenuItemType.Clients);
+            var clients = AppHarness.CurrentPage<ClientsPage>();
+
+            CrossPermissions.Current.Answers[Permission.Contacts] = PermissionStatus.Denied;
+            AppHarness.Tool(clients, 0);
+            Assert.Equal(M.Screen_NewBusinesses_ImportContactsNoPermissionsGrantedMessage, AppHarness.ShownDialogs().Last().Message);
+            CrossPermissions.Current.Answers.Remove(Permission.Contacts);
+
+            AppHarness.Tool(clients, 0);
+            var picker = AppHarness.CurrentPage<ImportSelectedContacts>();
+            Assert.Equal(new[] { "Dana", "Mihai" }, picker.ViewModel.PersonsGrouped.SelectMany(g => g).Select(c => c.FirstName));
+            AppHarness.Fab(picker);
+            Assert.Equal(M.Screen_ClientPage_ImportContacts_NoContactSelected, AppHarness.ShownDialogs().Last().Message);
+            AppHarness.Tool(picker, 0);
+            AppHarness.Fab(picker);
+
+            AppHarness.CurrentPage<ClientsPage>();
+            var stored = AppHarness.StoredClients();
+            Assert.Equal("0744000001", stored.Single(c => c.FirstName == "Dana").TelephoneNumber);
+            Assert.Equal("mihai@example.com", stored.Single(c => c.FirstName == "Mihai").Email);
+        }
+
+        [Fact]
+        public void TheImportSkipsContactsThatAreAlreadyClients()
+        {
+            AppHarness.RegisterOwner();
+            CrossContactService.Current.Contacts.Clear();
+            CrossContactService.Current.Contacts.AddRange(new[] {
+                new Contact { Name = "Ana Bis", Number = "0711" },  // same number as Ana: skipped
+                new Contact { Name = "Bob" },                       // no number, same first name as Bob: skipped
+                new Contact { Name = "Bob", Number = "0799" },      // a number no client has: new
+                new Contact { Number = "0700" },                    // no name: skipped
+                new Contact { Name = "Ana", Number = "0722" } });   // a number no client has: new
+            var import = new ImportSelectedContactsViewModel { ExistingClients = new[] {
+                new Client { FirstName = "Ana", TelephoneNumber = "0711" }, new Client { FirstName = "Bob", TelephoneNumber = "" } } };
+            import.ExecuteLoadItemsCommand(false).Wait();
+            Assert.Equal(new[] { "Ana 0722", "Bob 0799" }, import.PersonsGrouped.SelectMany(g => g).Select(c => c.FirstName + " " + c.TelephoneNumber));
+        }
+
+        [Fact]
+        public void AnOwnerCallsAndEmailsAClient()
+        {
+            AppHarness.RegisterOwner();
+            var ion = new Client { FirstName = "Ion", TelephoneNumber = "0755000333", Email = "ion@example.com", Type = ClientType.Person, UserWhoOwnsTheClientID = BaseViewModel.Connection.CurrentUser.ID };
+            ion.UpdateClientHashCode();
+            Assert.True(DependencyService.Get<IClientStore>().AddItemAsync(ion).Result);
+            AppHarness.OpenMenu(MenuItemType.Clients);
+            var clients = AppHarness.CurrentPage<ClientsPage>();
+            AppHarness.Tap(clients, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
+            var detail = AppHarness.Shown<ClientDetailPage>();
+
+            AppHarness.TapIconBy(detail, M.Screen_ClientPage_TelephonePlaceholder);
+            Assert.Equal("tel:0755000333", Screen.OpenedUris.Last().ToString());
+            AppHarness.TapIconBy(detail, M.Screen_ClientPage_EmailPlaceholder);
+            Assert.Equal(new[] { "ion@example.com" }, Email.Composed.Last().To);
         }
     }
 }

@@ -95,7 +95,7 @@ namespace Android.Content
 
         public virtual Context ApplicationContext => Android.App.Application.Context;
         public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
-        public virtual string PackageName => "com.scheduleup.app";
+        public virtual string PackageName => "com.example.appointmentplanner";
         public virtual string GetString(int resId) => Resources.GetString(resId);
         public virtual Java.Lang.Object GetSystemService(string name) =>
             SystemServices.TryGetValue(name, out var service) ? service : null;

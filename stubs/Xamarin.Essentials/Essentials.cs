@@ -37,7 +37,7 @@ namespace Xamarin.Essentials
 
     public static class AppInfo
     {
-        public static string PackageName => "com.example.appointments";
+        public static string PackageName => "com.example.appointmentplanner";
         public static string VersionString => "1.0.0";
     }
 

@@ -2,8 +2,11 @@
 // database that lives for the process. Collections and documents by path, generated ids, batched writes applied
 // atomically on Commit, queries comparing the stored values. Server and cache read the same data; every read and
 // commit completes at once, so both TasksClass.Await and listeners work from any thread.
+// At start it holds the server's initial data, if the app ships any: each Firestore/<collection>.json beside the
+// program is { "<document id>": { "<field>": value } }.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using Android.Gms.Tasks;
@@ -27,7 +30,29 @@ namespace Firebase.Firestore
             new Dictionary<string, SortedDictionary<string, Dictionary<string, Java.Lang.Object>>>();
         internal readonly object Gate = new object();
 
-        private FirebaseFirestore() { }
+        private FirebaseFirestore()
+        {
+            var folder = Path.Combine(AppContext.BaseDirectory, "Firestore");
+            if (!Directory.Exists(folder)) return;
+            foreach (var file in Directory.GetFiles(folder, "*.json"))
+                foreach (var document in System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)).RootElement.EnumerateObject())
+                    Store(Path.GetFileNameWithoutExtension(file) + "/" + document.Name,
+                          document.Value.EnumerateObject().ToDictionary(f => f.Name, f => FromJson(f.Value)));
+        }
+
+        private static Java.Lang.Object FromJson(System.Text.Json.JsonElement value)
+        {
+            switch (value.ValueKind)
+            {
+                case System.Text.Json.JsonValueKind.String: return value.GetString();
+                case System.Text.Json.JsonValueKind.Number: return value.TryGetInt64(out long l) ? (Java.Lang.Object)l : value.GetDouble();
+                case System.Text.Json.JsonValueKind.True: return true;
+                case System.Text.Json.JsonValueKind.False: return false;
+                case System.Text.Json.JsonValueKind.Object: return new JavaDictionary<string, Java.Lang.Object>(value.EnumerateObject().ToDictionary(f => f.Name, f => FromJson(f.Value)));
+                case System.Text.Json.JsonValueKind.Array: return new JavaList<Java.Lang.Object>(value.EnumerateArray().Select(FromJson));
+                default: return null;
+            }
+        }
 
         public CollectionReference Collection(string path) => new CollectionReference(this, CheckPath(path, odd: true));
 

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Gms.Tasks;
+using Firebase.Firestore;
+using ScheduleUp.Droid.Extensions;
+using ScheduleUp.Models;
+using ScheduleUp.ViewModels;
+using ScheduleUp.Views;
+using Xamarin.Forms;
+
+namespace ScheduleUp.Tests
+{
+    public static partial class AppHarness
+    {
+        /// <summary>Picks this entry in the app's menu (MainPage's MenuPage), then runs the main thread.</summary>
+        public static void OpenMenu(MenuItemType id)
+        {
+            var menu = Find<CollectionView>(((FlyoutPage)Application.Current.MainPage).Flyout);
+            menu.SelectedItem = menu.ItemsSource.Cast<HomeMenuItem>().First(i => i.Id == id);
+            Run();
+        }
+
+        private static List<ViewCell> Rows(Page page) => Find<TableView>(page).Root.SelectMany(s => s).OfType<ViewCell>().ToList();
+
+        /// <summary>Taps the table row that shows this text, then runs the main thread.</summary>
+        public static void TapRow(Page page, string text)
+        {
+            var cell = Rows(page).FirstOrDefault(c => c.View is Label l && l.Text == text || Descendants(c.View).OfType<Label>().Any(l => l.Text == text));
+            Assert(cell != null, $"no row showing '{text}' on {page.GetType().Name}");
+            ((ITableViewController)Find<TableView>(page)).Model.RowSelected(cell);
+            Run();
+        }
+
+        /// <summary>The text of the label that follows the label showing this caption in the page's table.</summary>
+        public static string Beside(Page page, string caption)
+        {
+            var labels = Rows(page).SelectMany(c => Descendants(c.View).OfType<Label>()).ToList();
+            int i = labels.FindIndex(l => l.Text == caption);
+            Assert(i >= 0 && i + 1 < labels.Count, $"no '{caption}' on {page.GetType().Name}");
+            return labels[i + 1].Text;
+        }
+
+        /// <summary>Presses the image button of this x:Name, then runs the main thread.</summary>
+        public static void PressImage(Page page, string name)
+        {
+            ((IButtonController)page.FindByName<ImageButton>(name)).SendClicked();
+            Run();
+        }
+
+        /// <summary>From the licence page: Get a new license, then the licence type; returns the calculator.</summary>
+        public static LicenseCalculatorPage NewLicenceCalculator(string licenceType)
+        {
+            TapRow(CurrentPage<ExtendLicensePage>(), ApplicationMessages.Screen_ExtendLicense_GetNewLicense);
+            TapRow(CurrentPage<LicenseTypePage>(), licenceType);
+            return CurrentPage<LicenseCalculatorPage>();
+        }
+
+        /// <summary>The signed-in user's Users/{id}/PurchaseInfo records.</summary>
+        public static List<LicensePurchaseInfo> PurchaseRecords() =>
+            ((QuerySnapshot)TasksClass.Await(FirebaseFirestore.Instance.Collection("Users").Document(BaseViewModel.Connection.CurrentUser.ID)
+                .Collection("PurchaseInfo").Get())).Documents.Select(d => d.toLicensePurchaseInfo()).ToList();
+
+        /// <summary>Sets the signed-in user's licence expiry in the server's data to yesterday, as time would, then starts the app again.</summary>
+        public static void EndLicenceAndRestart()
+        {
+            var user = FirebaseFirestore.Instance.Collection("Users").Document(BaseViewModel.Connection.CurrentUser.ID);
+            var licensing = (Java.Lang.Object)((DocumentSnapshot)TasksClass.Await(user.Get())).Data["Licensing"];
+            ((IDictionary<string, Java.Lang.Object>)licensing)["ExpiryDate"] = DateTime.Now.AddDays(-1);
+            TasksClass.Await(FirebaseFirestore.Instance.Batch().Update(user, new Dictionary<string, Java.Lang.Object> { { "Licensing", licensing } }).Commit());
+            Start(keepSignIn: true);
+        }
+    }
+}

@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using Android.Gms.Tasks;
 using Firebase.Firestore;
@@ -78,6 +80,95 @@ namespace ScheduleUp.Tests
             AppHarness.Type(login, ApplicationMessages.LoginPage_PasswordPlaceholder, "secret1");
             AppHarness.Press(login, ApplicationMessages.LoginPage_LogIn);
             AppHarness.CurrentPage<LoginPage>();
+        }
+    
+
+        [Fact]
+        public void ChangeTheLanguageChangesTheTextsAndIsKeptForTheNextStart()
+        {
+            try
+            {
+                AppHarness.RegisterOwner();
+                var english = ApplicationMessages.MyAccountViewModel_Title;
+                AppHarness.OpenMenu(english);
+                AppHarness.Tap(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_SelectLanguage);
+                var select = AppHarness.CurrentPage<SelectLanguage>();
+
+                AppHarness.Answer(d => d.Cancel);
+                AppHarness.Tap(select, "German");
+                Assert.Equal(LanguageType.English, ApplicationMessages.SelectedLanguage);
+
+                AppHarness.Answer(d => d.Accept);
+                AppHarness.Tap(select, "German");
+                Assert.Equal(LanguageType.German, ApplicationMessages.SelectedLanguage);
+                var german = ApplicationMessages.MyAccountViewModel_Title;
+                Assert.NotEqual(english, german);
+                AppHarness.OpenMenu(german);
+                Assert.Equal(german, AppHarness.CurrentPage<MyAccount>().Title);
+                Assert.Equal((int)LanguageType.German, Xamarin.Essentials.Preferences.Get("ApplicationLanguage", -1));
+                Assert.Equal(((int)LanguageType.German).ToString(), Field("Users", BaseViewModel.Connection.CurrentUser.ID, "DefaultLanguage"));
+
+                AppHarness.Start(keepSignIn: true);
+                AppHarness.OpenMenu(german);
+                AppHarness.Tap(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_SelectLanguage);
+                AppHarness.Tap(AppHarness.CurrentPage<SelectLanguage>(), "English");
+                Assert.Equal(LanguageType.English, ApplicationMessages.SelectedLanguage);
+                Assert.Equal((int)LanguageType.English, Xamarin.Essentials.Preferences.Get("ApplicationLanguage", -1));
+            }
+            finally
+            {
+                Xamarin.Essentials.Preferences.Set("ApplicationLanguage", (int)LanguageType.English);
+            }
+        }
+    
+
+        [Fact]
+        public void ReadHelpAndWatchItsVideo()
+        {
+            AppHarness.RegisterOwner();
+            AppHarness.OpenMenu(ApplicationMessages.Help);
+            var topics = AppHarness.Find<ListView>(AppHarness.CurrentPage<Help>());
+            var account = ((IEnumerable<HelpCategory>)topics.ItemsSource).Single(c => c.Description == ApplicationMessages.Help_Account);
+            AppHarness.TapRow(topics, account);
+            Assert.True(account.AreDetailsVisible);
+
+            var row = (ViewCell)((ITemplatedItemsView<Cell>)topics).TemplatedItems[((IList)topics.ItemsSource).IndexOf(account)];
+            var signOut = account.SubCategories.Single(c => c.SubCategoryDescription == ApplicationMessages.Help_Account_Disconect);
+            AppHarness.TapRow(AppHarness.Find<ListView>(row), signOut);
+            var item = AppHarness.CurrentPage<HelpSubItem>();
+            Assert.Equal(ApplicationMessages.Help_Account_Disconect, item.Title);
+            Assert.Equal(ApplicationMessages.Screen_MyAccount_Sign_Out, ((IEnumerable<SubCategoryItem>)AppHarness.Find<ListView>(item).ItemsSource).First().Summary);
+
+            var youtube = AppHarness.Find<Label>(item, l => l.Text == ApplicationMessages.Help_ViewOnYoutube);
+            ((TapGestureRecognizer)youtube.GestureRecognizers[0]).SendTapped(youtube);
+            Assert.Equal("https://www.youtube.com/watch?v=bD6ujzFSovI", Screen.OpenedUris.Last().OriginalString);
+        }
+
+        [Fact]
+        public void AboutOpensMailWebsiteRatingAndTheThirdPartyList()
+        {
+            AppHarness.RegisterOwner();
+            AppHarness.OpenMenu(ApplicationMessages.MenuItem_About);
+            var about = AppHarness.CurrentPage<About>();
+            Assert.Contains(AppHarness.Cells(about), c => AppHarness.Descendants(c.View).OfType<Label>().Any(l => l.Text == Xamarin.Essentials.AppInfo.VersionString));
+
+            AppHarness.Tap(about, ApplicationMessages.Screen_About_Contact);
+            var mail = Xamarin.Essentials.Email.Composed.Last();
+            Assert.Equal(new[] { BaseViewModel.ContactEmailAddress }, mail.To);
+            Assert.Contains(BaseViewModel.Connection.CurrentUser.ID, mail.Subject);
+            AppHarness.Tap(about, ApplicationMessages.Screen_About_AccessWebsite);
+            Assert.Equal(BaseViewModel.WebsiteURL, Xamarin.Essentials.Browser.Opened.Last());
+            AppHarness.Tap(about, ApplicationMessages.Screen_About_Review);
+            Assert.Equal("market://details?id=" + BaseViewModel.AppIdInStore, Screen.OpenedUris.Last().OriginalString);
+
+            AppHarness.Tap(about, ApplicationMessages.Screen_ThirdPartySoftware_Title);
+            var list = AppHarness.Find<CollectionView>(AppHarness.CurrentPage<ThirdPartySoftware>());
+            var first = ((IEnumerable<string>)list.ItemsSource).First();
+            var link = (Label)list.ItemTemplate.CreateContent();
+            link.BindingContext = first;
+            ((TapGestureRecognizer)link.FormattedText.Spans[0].GestureRecognizers[0]).Command.Execute(null);
+            AppHarness.Run();
+            Assert.Equal(first, Xamarin.Essentials.Launcher.Opened.Last());
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using ScheduleUp.Models;
 using ScheduleUp.Views;
@@ -19,11 +20,13 @@ namespace ScheduleUp.Tests
         /// <summary>Taps the table cell whose label shows this text, then runs the main thread.</summary>
         public static void Tap(Page page, string text)
         {
-            var model = ((ITableViewController)Find<TableView>(page)).Model;
-            var cell = Find<TableView>(page).Root.SelectMany(s => s).OfType<ViewCell>().First(c => c.View is Label label && label.Text == text);
-            model.RowSelected(cell);
+            var cell = Cells(page).First(c => c.View is Label label && label.Text == text);
+            ((ITableViewController)Find<TableView>(page)).Model.RowSelected(cell);
             Run();
         }
+
+        /// <summary>The cells of the page's table, which are not among its logical descendants.</summary>
+        public static IEnumerable<ViewCell> Cells(Page page) => Find<TableView>(page).Root.SelectMany(s => s).OfType<ViewCell>();
 
         /// <summary>Taps the row of a list that shows this item, then runs the main thread.</summary>
         public static void TapRow(ListView list, object item)

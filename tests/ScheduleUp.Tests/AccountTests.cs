@@ -46,7 +46,6 @@ namespace ScheduleUp.Tests
             Assert.Equal("Ioana", Field($"Companies/{company.CompanyID}/Contacts", company.RemoteClientID, "FirstName"));
             Assert.Equal("", Field($"Companies/{company.CompanyID}/Contacts", company.RemoteClientID, "LastName"));
         }
-    
 
         [Fact]
         public void SignOutShowsTheLoginPageNowAndAtTheNextStart()
@@ -80,8 +79,8 @@ namespace ScheduleUp.Tests
             AppHarness.Type(login, ApplicationMessages.LoginPage_PasswordPlaceholder, "secret1");
             AppHarness.Press(login, ApplicationMessages.LoginPage_LogIn);
             AppHarness.CurrentPage<LoginPage>();
+            Assert.StartsWith(ApplicationMessages.Authentication_NoSuchUser(""), AppHarness.ShownDialogs().Last().Message);
         }
-    
 
         [Fact]
         public void ChangeTheLanguageChangesTheTextsAndIsKeptForTheNextStart()
@@ -120,7 +119,6 @@ namespace ScheduleUp.Tests
                 Xamarin.Essentials.Preferences.Set("ApplicationLanguage", (int)LanguageType.English);
             }
         }
-    
 
         [Fact]
         public void ReadHelpAndWatchItsVideo()

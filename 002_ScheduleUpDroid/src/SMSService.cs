@@ -29,7 +29,7 @@ namespace ScheduleUp.Droid
         /// Each DelayService call sleeps 10 times (two Freeze calls of 5 sleeps each): 10 × 18100
         /// ms = 181000 ms, about 3 min 1 s.
         /// </summary>
-        private const int TIME_DELAY_SLEEP_CONSTANT = 18100; //3100+15000
+        private static int TIME_DELAY_SLEEP_CONSTANT = 18100; //3100+15000
         /// <summary>
         /// Seconds that each blocking Firestore call waits before TasksClass.Await gives up and
         /// throws.

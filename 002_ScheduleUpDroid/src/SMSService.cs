@@ -42,6 +42,7 @@ namespace ScheduleUp.Droid
         /// </summary>
         int NUMBER_OF_PROCESSED_SMS = 0;
         int _numberOfErrorCounter = 0;
+        bool _isStopped = false;
         public const int SERVICE_RUNNING_NOTIFICATION_ID = 10000;
         private const string CHANEL_ID = "scheduleup.service.chanel";
 
@@ -142,6 +143,7 @@ namespace ScheduleUp.Droid
         }
         public override void OnDestroy()
         {
+            _isStopped = true;
             base.OnDestroy();
         }
 
@@ -261,7 +263,7 @@ namespace ScheduleUp.Droid
             
             // Waits about 3 minutes before the first pass.
             DelayService(TIME_DELAY_SLEEP_CONSTANT);
-            while (true)
+            while (!_isStopped)
             {
                 try
                 {

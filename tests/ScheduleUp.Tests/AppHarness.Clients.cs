@@ -13,15 +13,6 @@ namespace ScheduleUp.Tests
 {
     public static partial class AppHarness
     {
-        /// <summary>Taps a menu entry of the signed-in menu (MainPage's MenuPage), then runs the main thread.</summary>
-        public static void OpenMenu(MenuItemType item)
-        {
-            var menu = ((MainPage)Application.Current.MainPage).Master;
-            var list = Find<CollectionView>(menu);
-            list.SelectedItem = list.ItemsSource.Cast<HomeMenuItem>().First(m => m.Id == item);
-            Run();
-        }
-
         /// <summary>Taps the page's toolbar item at this index.</summary>
         public static void Tool(Page page, int index)
         {
@@ -37,7 +28,7 @@ namespace ScheduleUp.Tests
         }
 
         /// <summary>Taps the row of a list that shows this item.</summary>
-        public static void Tap(Element root, object item)
+        public static void TapItem(Element root, object item)
         {
             Find<CollectionView>(root, c => c.IsGrouped ? c.ItemsSource.Cast<IEnumerable<object>>().Any(g => g.Contains(item)) : c.ItemsSource.Cast<object>().Contains(item)).SelectedItem = item;
             Run();

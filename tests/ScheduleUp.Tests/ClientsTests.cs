@@ -53,7 +53,7 @@ namespace ScheduleUp.Tests
             Assert.NotNull(appointment.FirstTextMessageID);
             Assert.NotNull(appointment.SecondTextMessageID);
 
-            AppHarness.Tap(clients, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
+            AppHarness.TapItem(clients, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
             var detail = AppHarness.Shown<ClientDetailPage>();
             AppHarness.Type(detail, M.Screen_ClientPage_TelephonePlaceholder, "07-22");
             AppHarness.Tool(detail, 1);
@@ -69,7 +69,7 @@ namespace ScheduleUp.Tests
             Assert.Equal("0733000222", Message(appointment.FirstTextMessageID).DestinationTelephoneNumber);
             Assert.Equal("0733000222", Message(appointment.SecondTextMessageID).DestinationTelephoneNumber);
 
-            AppHarness.Tap(clients, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
+            AppHarness.TapItem(clients, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
             AppHarness.Tool(AppHarness.Shown<ClientDetailPage>(), 0);
 
             AppHarness.CurrentPage<ClientsPage>();
@@ -137,7 +137,7 @@ namespace ScheduleUp.Tests
             Assert.True(DependencyService.Get<IClientStore>().AddItemAsync(ion).Result);
             AppHarness.OpenMenu(MenuItemType.Clients);
             var clients = AppHarness.CurrentPage<ClientsPage>();
-            AppHarness.Tap(clients, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
+            AppHarness.TapItem(clients, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
             var detail = AppHarness.Shown<ClientDetailPage>();
 
             AppHarness.TapIconBy(detail, M.Screen_ClientPage_TelephonePlaceholder);

@@ -34,14 +34,14 @@ namespace ScheduleUp.Tests
             var colour = services.ViewModel.ServicesGrouped.SelectMany(g => g).Single(s => s.Description == "Colour");
             Assert.Equal("12", Stored(colour.Id).Price);
 
-            AppHarness.Tap(services, colour);
+            AppHarness.TapItem(services, colour);
             var edit = AppHarness.CurrentPage<ServiceDetailPage>();
             AppHarness.Type(edit, M.Screen_AppointmentDetails_AppointmentPrice, "15");
             AppHarness.Tool(edit, 1);
             AppHarness.CurrentPage<ServicesPage>();
             Assert.Equal("15", Stored(colour.Id).Price);
 
-            AppHarness.Tap(services, services.ViewModel.ServicesGrouped.SelectMany(g => g).Single(s => s.Id == colour.Id));
+            AppHarness.TapItem(services, services.ViewModel.ServicesGrouped.SelectMany(g => g).Single(s => s.Id == colour.Id));
             AppHarness.Tool(AppHarness.CurrentPage<ServiceDetailPage>(), 0);
             AppHarness.CurrentPage<ServicesPage>();
             Assert.Null(Stored(colour.Id));
@@ -51,7 +51,7 @@ namespace ScheduleUp.Tests
         public void ABasicLicenceCapsServicesAndClients()
         {
             AppHarness.RegisterOwner();
-            BaseViewModel.Connection.CurrentUser.Licensing.ExpiryDate = DateTime.Now.AddDays(-1); // the trial has run out
+            AppHarness.EndLicenceAndRestart();
             var serviceStore = DependencyService.Get<ICompanyServiceStore>();
             while (serviceStore.GetItemsAsync(true).Result.Count() < 5)
                 serviceStore.AddItemAsync(new CompanyService { Description = "S", Price = "1", TimePeriod = TimeSpan.FromMinutes(30) }).Wait();

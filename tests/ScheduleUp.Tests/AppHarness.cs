@@ -27,6 +27,8 @@ namespace ScheduleUp.Tests
                 Application.Current.Properties.Remove("AuthenticationManagerType");
                 Application.Current.SavePropertiesAsync().Wait();
             }
+            // A service an earlier test started would go on sending in this one.
+            ScheduleUp.ViewModels.BaseViewModel.StopSMSService?.Invoke(null, null);
             Dialogs.Handler = Dialogs.PrintAndAccept;
             lock (Dialogs.Shown) Dialogs.Shown.Clear();
             ApplicationMessages.SelectedLanguage = LanguageType.English;

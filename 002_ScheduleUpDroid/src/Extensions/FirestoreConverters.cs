@@ -368,6 +368,10 @@ namespace ScheduleUp.Droid.Extensions
 
         public static Invite toInvite(this DocumentSnapshot snapshot)
         {
+            if (snapshot == null || !snapshot.Exists())
+            {
+                return null;
+            }
             var data = snapshot.Data;
             return new Invite
             {

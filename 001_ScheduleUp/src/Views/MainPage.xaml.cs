@@ -64,7 +64,7 @@ namespace ScheduleUp.Views
                     break;
 
                 case MenuItemType.AddCompanyToStartTheApp:
-                    Company newBusiness = new Company() { CompanyData = new Client() };
+                    Company newBusiness = new Company() { CompanyData = new Client() { Type = ClientType.Company } };
                     // The user's display name is put into the localized format text to name the
                     // default company.
                     newBusiness.CompanyData.FirstName = string.Format(ApplicationMessages.Screen_NewBusinesses_MyCompany, ViewModels.BaseViewModel.Connection.CurrentUser.DisplayName);

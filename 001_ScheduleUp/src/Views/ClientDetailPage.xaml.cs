@@ -15,6 +15,7 @@ using Xamarin.Forms.Internals;
 namespace ScheduleUp.Views
 {
     [DesignTimeVisible(false)]
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class ClientDetailPage : FabTabbedPage
     {
         private readonly ClientDetailViewModel viewModel;

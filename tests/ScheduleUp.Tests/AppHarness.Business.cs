@@ -1,0 +1,107 @@
+using System.Linq;
+using ScheduleUp.Models;
+using ScheduleUp.Models.Licensing;
+using ScheduleUp.ViewModels;
+using ScheduleUp.Views;
+using ScheduleUp.Views.BaseViews;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace ScheduleUp.Tests
+{
+    public static partial class AppHarness
+    {
+        /// <summary>Taps a menu entry (as MenuPage's list selection does) and returns the page it shows.</summary>
+        public static Page OpenMenu(MenuItemType item)
+        {
+            ((MenuPage)((MainPage)Application.Current.MainPage).Master).ForceMenuSelection(item);
+            Run();
+            return Current;
+        }
+
+        /// <summary>The page on top of the menu's navigation (a tabbed page itself, not its tab).</summary>
+        public static T TopPage<T>() where T : Page
+        {
+            var navigation = ((MasterDetailPage)Application.Current.MainPage).Detail.Navigation;
+            return (T)(navigation.ModalStack.LastOrDefault() ?? navigation.NavigationStack.Last());
+        }
+
+        /// <summary>Taps the page's toolbar item at this index.</summary>
+        public static void Toolbar(Page page, int index)
+        {
+            ((IMenuItemController)page.ToolbarItems[index]).Activate();
+            Run();
+        }
+
+        /// <summary>Taps the page's floating action button.</summary>
+        public static void Fab(Page page)
+        {
+            var fab = page is FabContentPage content ? content.FabClicked : ((FabTabbedPage)page).FabClicked;
+            fab();
+            Run();
+        }
+
+        /// <summary>Taps a row of a list.</summary>
+        public static void Tap(SelectableItemsView list, object item)
+        {
+            list.SelectedItem = item;
+            Run();
+        }
+
+        /// <summary>Taps a view through its tap gesture.</summary>
+        public static void TapView(View view)
+        {
+            view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+            Run();
+        }
+
+        /// <summary>Starts the app afresh and signs in with e-mail and password.</summary>
+        public static void SignIn(string email, string password = "secret1")
+        {
+            Start();
+            var login = Current;
+            Type(login, ApplicationMessages.Screen_ClientPage_EmailPlaceholder, email);
+            Type(login, ApplicationMessages.LoginPage_PasswordPlaceholder, password);
+            Press(login, ApplicationMessages.LoginPage_LogIn);
+        }
+
+        /// <summary>The signed-in user's licence as a paid Corporate licence with these limits would set it.</summary>
+        public static void GiveLicence(int companies, int employees)
+        {
+            var licence = BaseViewModel.Connection.CurrentUser.Licensing;
+            licence.DatabaseLicenseType = LicenseType.Corporate;
+            licence.NumberOfCompanies = companies;
+            licence.NumberOfEmployees = employees;
+        }
+
+        /// <summary>The owner invites an employee from the Employee page; returns the shared invite code.</summary>
+        public static string InviteEmployee()
+        {
+            Answer(d => d.Accept);
+            Fab(OpenMenu(MenuItemType.Employee));
+            return Share.Requests.Last().Text.Split(' ').Last(w => w.Length == 20);
+        }
+
+        /// <summary>The signed-in user joins a company with an invite code through Business, then NewBusinessPage.</summary>
+        public static void JoinWithCode(string code)
+        {
+            Fab(OpenMenu(MenuItemType.BusinessDescription));
+            var page = CurrentPage<NewBusinessPage>();
+            Type(page, ApplicationMessages.Screen_ClientPage_InvitePlaceholder, code);
+            Run();
+            Toolbar(page, 0);
+        }
+
+        /// <summary>An owner (a trial: 20 employees) who invited a second user, who joined; the owner is signed in again.</summary>
+        public static (string owner, string employee) OwnerWithEmployee()
+        {
+            var owner = RegisterOwner();
+            var code = InviteEmployee();
+            var employee = RegisterOwner("employee");
+            GiveLicence(2, 1);
+            JoinWithCode(code);
+            SignIn(owner);
+            return (owner, employee);
+        }
+    }
+}

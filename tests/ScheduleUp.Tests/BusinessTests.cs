@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Firebase.Firestore;
 using ScheduleUp.Droid.Extensions;
 using ScheduleUp.Models;
 using ScheduleUp.Services;
@@ -87,16 +88,22 @@ namespace ScheduleUp.Tests
         [Fact]
         public void ASecondUserJoinsWithTheCodeAndTheOwnerSeesThem()
         {
-            AppHarness.RegisterOwner();
+            var owner = AppHarness.RegisterOwner();
             var company = BaseViewModel.Connection.CurrentUser.MainCompanyID;
+            var expired = AppHarness.InviteEmployee();
+            var batch = FirebaseFirestore.Instance.Batch();
+            batch.Update(FirebaseFirestore.Instance.Collection("Invites").Document(expired),
+                new Android.Runtime.JavaDictionary<string, Java.Lang.Object> { { "InviteExpiryDate", DateTime.Now.AddMinutes(-1).toJavaDate() } });
+            batch.Commit();
             var code = AppHarness.InviteEmployee();
-            var owner = BaseViewModel.Connection.CurrentUser.Email;
 
-            AppHarness.RegisterOwner("employee");
+            var employee = AppHarness.RegisterOwner("employee");
             AppHarness.GiveLicence(2, 1);
             AppHarness.JoinWithCode("abcdefghij0123456789");
-            Assert.Contains(AppHarness.ShownDialogs(), d => d.Message == ApplicationMessages.Screen_NewBusinesses_InvalidInvitationCode);
             var page = AppHarness.CurrentPage<NewBusinessPage>();
+            AppHarness.Type(page, ApplicationMessages.Screen_ClientPage_InvitePlaceholder, expired);
+            AppHarness.Run();
+            Assert.Equal(2, AppHarness.ShownDialogs().Count(d => d.Message == ApplicationMessages.Screen_NewBusinesses_InvalidInvitationCode));
             AppHarness.Type(page, ApplicationMessages.Screen_ClientPage_InvitePlaceholder, code);
             AppHarness.Run();
             AppHarness.Toolbar(page, 0);
@@ -104,8 +111,9 @@ namespace ScheduleUp.Tests
 
             AppHarness.SignIn(owner);
             var employees = (EmployeePage)AppHarness.OpenMenu(MenuItemType.Employee);
-            Assert.Contains(employees.ViewModel.PersonsGrouped.SelectMany(g => g), e => e.Email == BaseViewModel.Connection.CurrentUser.Email);
+            Assert.Contains(employees.ViewModel.PersonsGrouped.SelectMany(g => g), e => e.Email == employee);
         }
+
         static string Text(string key) => (string)typeof(ScheduleUp.Resources.i18n.AppResources).GetProperty(key).GetValue(null);
 
         static Client Employee(EmployeePage page, string email) => page.ViewModel.PersonsGrouped.SelectMany(g => g).Single(e => e.Email == email);

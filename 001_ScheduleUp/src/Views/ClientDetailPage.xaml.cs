@@ -185,13 +185,13 @@ namespace ScheduleUp.Views
         async void BrowseClientsDetailsPage_CurrentPageChanged(object sender, EventArgs e)
         {
            //Stranka "Zaznamy_v_mene"
-           if (CurrentPage.Title == ApplicationMessages.Screen_ClientDetailPage_TabAppointments)
+           if (BrowseClientsDetailsPage.CurrentPage.Title == ApplicationMessages.Screen_ClientDetailPage_TabAppointments)
            {
                FabVisibility = ViewStates.Gone;
                await viewModel.ExecuteLoadHistoryCommand(ForceRefresh:false);
            }
            // stranka "Obdobie_v_mene"
-           else if (CurrentPage.Title == ApplicationMessages.Screen_ClientDetailPage_TabVacation)
+           else if (BrowseClientsDetailsPage.CurrentPage.Title == ApplicationMessages.Screen_ClientDetailPage_TabVacation)
            {
                 // The FAB adds a vacation, so it is shown only on the vacation tab.
                 FabVisibility = ViewStates.Visible;

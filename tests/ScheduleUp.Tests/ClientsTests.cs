@@ -33,11 +33,11 @@ namespace ScheduleUp.Tests
 
             var add = AppHarness.CurrentPage<NewClientPage>();
             AppHarness.Type(add, M.Screen_ClientPage_TelephonePlaceholder, "0722000111");
-            AppHarness.Tool(add, 0);
+            AppHarness.Toolbar(add, 0);
             Assert.Equal(M.ClientBaseViewModel_MissingClientName, AppHarness.ShownDialogs().Last().Message);
             AppHarness.Type(add, M.Screen_ClientPage_FirstNamePlaceholder, "Ion");
             AppHarness.Type(add, M.Screen_ClientPage_LasttNamePlaceholder, "Popa");
-            AppHarness.Tool(add, 0);
+            AppHarness.Toolbar(add, 0);
 
             var clients = AppHarness.CurrentPage<ClientsPage>();
             var ion = AppHarness.StoredClients().Single(c => c.LastName == "Popa");
@@ -53,14 +53,14 @@ namespace ScheduleUp.Tests
             Assert.NotNull(appointment.FirstTextMessageID);
             Assert.NotNull(appointment.SecondTextMessageID);
 
-            AppHarness.TapItem(clients, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
-            var detail = AppHarness.Shown<ClientDetailPage>();
+            AppHarness.Tap(AppHarness.Find<CollectionView>(clients), clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
+            var detail = AppHarness.TopPage<ClientDetailPage>();
             AppHarness.Type(detail, M.Screen_ClientPage_TelephonePlaceholder, "07-22");
-            AppHarness.Tool(detail, 1);
+            AppHarness.Toolbar(detail, 1);
             Assert.Equal(M.ClientBaseViewModel_MissingTelephoneName, AppHarness.ShownDialogs().Last().Message);
             AppHarness.Type(detail, M.Screen_ClientPage_LasttNamePlaceholder, "Popescu");
             AppHarness.Type(detail, M.Screen_ClientPage_TelephonePlaceholder, "0733000222");
-            AppHarness.Tool(detail, 1);
+            AppHarness.Toolbar(detail, 1);
 
             AppHarness.CurrentPage<ClientsPage>();
             Assert.Equal("0733000222", AppHarness.StoredClients().Single(c => c.Id == ion.Id).TelephoneNumber);
@@ -69,8 +69,8 @@ namespace ScheduleUp.Tests
             Assert.Equal("0733000222", Message(appointment.FirstTextMessageID).DestinationTelephoneNumber);
             Assert.Equal("0733000222", Message(appointment.SecondTextMessageID).DestinationTelephoneNumber);
 
-            AppHarness.TapItem(clients, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
-            AppHarness.Tool(AppHarness.Shown<ClientDetailPage>(), 0);
+            AppHarness.Tap(AppHarness.Find<CollectionView>(clients), clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
+            AppHarness.Toolbar(AppHarness.TopPage<ClientDetailPage>(), 0);
 
             AppHarness.CurrentPage<ClientsPage>();
             Assert.DoesNotContain(AppHarness.StoredClients(), c => c.Id == ion.Id);
@@ -93,16 +93,16 @@ namespace ScheduleUp.Tests
             var clients = AppHarness.CurrentPage<ClientsPage>();
 
             CrossPermissions.Current.Answers[Permission.Contacts] = PermissionStatus.Denied;
-            AppHarness.Tool(clients, 0);
+            AppHarness.Toolbar(clients, 0);
             Assert.Equal(M.Screen_NewBusinesses_ImportContactsNoPermissionsGrantedMessage, AppHarness.ShownDialogs().Last().Message);
             CrossPermissions.Current.Answers.Remove(Permission.Contacts);
 
-            AppHarness.Tool(clients, 0);
+            AppHarness.Toolbar(clients, 0);
             var picker = AppHarness.CurrentPage<ImportSelectedContacts>();
             Assert.Equal(new[] { "Dana", "Mihai" }, picker.ViewModel.PersonsGrouped.SelectMany(g => g).Select(c => c.FirstName));
             AppHarness.Fab(picker);
             Assert.Equal(M.Screen_ClientPage_ImportContacts_NoContactSelected, AppHarness.ShownDialogs().Last().Message);
-            AppHarness.Tool(picker, 0);
+            AppHarness.Toolbar(picker, 0);
             AppHarness.Fab(picker);
 
             AppHarness.CurrentPage<ClientsPage>();
@@ -137,8 +137,8 @@ namespace ScheduleUp.Tests
             Assert.True(DependencyService.Get<IClientStore>().AddItemAsync(ion).Result);
             AppHarness.OpenMenu(MenuItemType.Clients);
             var clients = AppHarness.CurrentPage<ClientsPage>();
-            AppHarness.TapItem(clients, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
-            var detail = AppHarness.Shown<ClientDetailPage>();
+            AppHarness.Tap(AppHarness.Find<CollectionView>(clients), clients.ViewModel.PersonsGrouped.SelectMany(g => g).Single(c => c.Id == ion.Id));
+            var detail = AppHarness.TopPage<ClientDetailPage>();
 
             AppHarness.TapIconBy(detail, M.Screen_ClientPage_TelephonePlaceholder);
             Assert.Equal("tel:0755000333", Screen.OpenedUris.Last().ToString());

@@ -16,35 +16,39 @@ namespace ScheduleUp.Tests
         static CompanyService Stored(string id) => AppHarness.CompanyDocs("Services").Select(d => d.toCompanyService()).SingleOrDefault(s => s.Id == id);
 
         [Fact]
-        public void AnOwnerAddsEditsAndDeletesAService()
+        public void AnOwnerAddsEditsAndDeletesAServiceAndAnEmployeeMayNot()
         {
-            AppHarness.RegisterOwner();
+            var (_, employee) = AppHarness.OwnerWithEmployee();
             AppHarness.OpenMenu(MenuItemType.Services);
             AppHarness.Fab(AppHarness.CurrentPage<ServicesPage>());
 
             var add = AppHarness.CurrentPage<ServiceDetailPage>();
             AppHarness.Type(add, M.ServicePageViewModel_ServicePlaceholder, "Colour");
             AppHarness.Type(add, M.Screen_AppointmentDetails_AppointmentPrice, "twelve");
-            AppHarness.Tool(add, 0);
+            AppHarness.Toolbar(add, 0);
             Assert.Equal(M.Screen_ServiceDetail_Invalid, AppHarness.ShownDialogs().Last().Message);
             AppHarness.Type(add, M.Screen_AppointmentDetails_AppointmentPrice, "12");
-            AppHarness.Tool(add, 0);
+            AppHarness.Toolbar(add, 0);
 
             var services = AppHarness.CurrentPage<ServicesPage>();
             var colour = services.ViewModel.ServicesGrouped.SelectMany(g => g).Single(s => s.Description == "Colour");
             Assert.Equal("12", Stored(colour.Id).Price);
 
-            AppHarness.TapItem(services, colour);
+            AppHarness.Tap(AppHarness.Find<CollectionView>(services), colour);
             var edit = AppHarness.CurrentPage<ServiceDetailPage>();
             AppHarness.Type(edit, M.Screen_AppointmentDetails_AppointmentPrice, "15");
-            AppHarness.Tool(edit, 1);
+            AppHarness.Toolbar(edit, 1);
             AppHarness.CurrentPage<ServicesPage>();
             Assert.Equal("15", Stored(colour.Id).Price);
 
-            AppHarness.TapItem(services, services.ViewModel.ServicesGrouped.SelectMany(g => g).Single(s => s.Id == colour.Id));
-            AppHarness.Tool(AppHarness.CurrentPage<ServiceDetailPage>(), 0);
+            AppHarness.Tap(AppHarness.Find<CollectionView>(services), services.ViewModel.ServicesGrouped.SelectMany(g => g).Single(s => s.Id == colour.Id));
+            AppHarness.Toolbar(AppHarness.CurrentPage<ServiceDetailPage>(), 0);
             AppHarness.CurrentPage<ServicesPage>();
             Assert.Null(Stored(colour.Id));
+
+            AppHarness.SignIn(employee);
+            AppHarness.Fab(AppHarness.OpenMenu(MenuItemType.Services));
+            Assert.Equal(M.Screen_Services_UnableToAddService, AppHarness.ShownDialogs().Last().Message);
         }
 
         [Fact]
@@ -69,7 +73,7 @@ namespace ScheduleUp.Tests
             Assert.Equal(50, clients.ViewModel.PersonsGrouped.SelectMany(g => g).Count());
             AppHarness.Fab(clients);
             Assert.Equal(M.Screen_Contacts_CompanyLicenseExceeded, AppHarness.ShownDialogs().Last().Message);
-            AppHarness.Tool(clients, 0);
+            AppHarness.Toolbar(clients, 0);
             Assert.Equal(M.Screen_Contacts_CompanyLicenseExceeded, AppHarness.ShownDialogs().Last().Message);
             AppHarness.CurrentPage<ClientsPage>();
         }

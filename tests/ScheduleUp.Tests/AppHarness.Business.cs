@@ -11,10 +11,11 @@ namespace ScheduleUp.Tests
 {
     public static partial class AppHarness
     {
-        /// <summary>Taps a menu entry (as MenuPage's list selection does) and returns the page it shows.</summary>
+        /// <summary>Picks a section in the menu, as the user does; returns the page shown.</summary>
         public static Page OpenMenu(MenuItemType item)
         {
-            ((MenuPage)((MainPage)Application.Current.MainPage).Master).ForceMenuSelection(item);
+            var list = Find<CollectionView>(((MainPage)Application.Current.MainPage).Master);
+            list.SelectedItem = list.ItemsSource.Cast<HomeMenuItem>().First(i => i.Id == item);
             Run();
             return Current;
         }

@@ -13,13 +13,6 @@ namespace ScheduleUp.Tests
 {
     public static partial class AppHarness
     {
-        /// <summary>Picks this entry in the app's menu (MainPage's MenuPage), then runs the main thread.</summary>
-        public static void OpenMenu(MenuItemType id)
-        {
-            var menu = Find<CollectionView>(((FlyoutPage)Application.Current.MainPage).Flyout);
-            menu.SelectedItem = menu.ItemsSource.Cast<HomeMenuItem>().First(i => i.Id == id);
-            Run();
-        }
 
         private static List<ViewCell> Rows(Page page) => Find<TableView>(page).Root.SelectMany(s => s).OfType<ViewCell>().ToList();
 

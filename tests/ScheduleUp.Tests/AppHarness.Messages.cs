@@ -11,14 +11,6 @@ namespace ScheduleUp.Tests
 {
     public static partial class AppHarness
     {
-        /// <summary>Picks a section in the menu, as the user does; returns the page shown.</summary>
-        public static Page OpenMenuItem(MenuItemType item)
-        {
-            var list = Find<CollectionView>(((MainPage)Application.Current.MainPage).Master);
-            list.SelectedItem = list.ItemsSource.Cast<HomeMenuItem>().First(i => i.Id == item);
-            Run();
-            return Current;
-        }
 
         /// <summary>The views in a TableView's cells (a TableView's cells are not its logical children).</summary>
         public static T FindInTable<T>(Page page, Func<T, bool> match = null) where T : Element =>

@@ -26,7 +26,7 @@ namespace ScheduleUp.Tests
             var first = AppHarness.QueueMessage(DateTime.Today, "See you at 10, call {5} at {6}", "0700002401");
             var second = AppHarness.QueueMessage(DateTime.Today, "Second", "0700002402");
             AppHarness.QueueMessage(DateTime.Today.AddDays(1), "Tomorrow");
-            var page = (MessagesPage)AppHarness.OpenMenuItem(MenuItemType.Messages);
+            var page = (MessagesPage)AppHarness.OpenMenu(MenuItemType.Messages);
             var list = AppHarness.Find<CollectionView>(page);
             var shown = ((MessagesViewModel)page.BindingContext).MessagesGrouped.SelectMany(g => g).ToList();
             Assert.Equal(new[] { "Second", "See you at 10, call {5} at {6}" }, shown.Select(m => m.MessageText).OrderBy(t => t));
@@ -53,7 +53,7 @@ namespace ScheduleUp.Tests
             try
             {
                 // A new owner's switch is on, so opening My Account starts the service; off, then on, starts a new one.
-                var serviceSwitch = AppHarness.FindInTable<Switch>(AppHarness.OpenMenuItem(MenuItemType.MyAccount));
+                var serviceSwitch = AppHarness.FindInTable<Switch>(AppHarness.OpenMenu(MenuItemType.MyAccount));
                 serviceSwitch.IsToggled = false;
                 AppHarness.Run();
                 var message = AppHarness.QueueMessage(DateTime.Today, "Reminder from {5}, {6}", "0700002501");
@@ -118,13 +118,13 @@ namespace ScheduleUp.Tests
         }
 
         // The owner's first company, named as MainPage names it.
-        static string Company => new Client { FirstName = string.Format(ApplicationMessages.Screen_NewBusinesses_MyCompany, BaseViewModel.Connection.CurrentUser.DisplayName) }.ClientOrCompanyName;
+        static string Company => new Client { Type = ClientType.Company, FirstName = string.Format(ApplicationMessages.Screen_NewBusinesses_MyCompany, BaseViewModel.Connection.CurrentUser.DisplayName) }.ClientOrCompanyName;
 
         [Fact]
         public void TheSavedTemplateIsTheOneQueuedMessagesUseAndTheDefaultComesBack()
         {
             AppHarness.RegisterOwner();
-            var myAccount = AppHarness.OpenMenuItem(MenuItemType.MyAccount);
+            var myAccount = AppHarness.OpenMenu(MenuItemType.MyAccount);
             AppHarness.TapCell(myAccount, ApplicationMessages.Screen_MyAccount_ViewSMSMessagesFormat);
             AppHarness.TapCell(AppHarness.Current, ApplicationMessages.Screen_MyAccount_SMSConfirmationEdit);
             var edit = AppHarness.CurrentPage<SmsFormatEdit>();

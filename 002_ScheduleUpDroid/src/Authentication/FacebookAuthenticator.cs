@@ -215,7 +215,7 @@ namespace ScheduleUp.Droid.Authentication
                     if (user.AuthenticationType != AuthenticationType.Facebook)
                     {
                         
-                        _onLoginComplete.Invoke(null, AuthenticationErrorMessages.EmailInUse(AuthenticationType.Facebook));
+                        _onLoginComplete.Invoke(null, AuthenticationErrorMessages.EmailInUse(user.AuthenticationType));
                         return;
                     }
                     else

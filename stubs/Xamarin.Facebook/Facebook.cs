@@ -19,7 +19,8 @@ namespace Xamarin.Facebook
     {
         public FacebookTestAccount(string id, string firstName, string lastName, string email, string pictureUrl = null)
         {
-            Id = id; FirstName = firstName; LastName = lastName; Email = email; PictureUrl = pictureUrl;
+            // Facebook gives every user a picture: a silhouette when none was uploaded.
+            Id = id; FirstName = firstName; LastName = lastName; Email = email; PictureUrl = pictureUrl ?? $"https://graph.facebook.com/{id}/picture";
         }
         public string Id { get; }
         public string FirstName { get; }

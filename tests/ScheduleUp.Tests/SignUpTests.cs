@@ -103,11 +103,11 @@ namespace ScheduleUp.Tests
         {
             var email = NewOwner();
             Start();
-            Tap(Current, ApplicationMessages.Authentication_ForgotPassword);
+            TapLabel(Current, ApplicationMessages.Authentication_ForgotPassword);
             Said(ApplicationMessages.Authentication_EmptyResetPassword_Content);
 
             Type(Current, ApplicationMessages.Screen_ClientPage_EmailPlaceholder, email);
-            Tap(Current, ApplicationMessages.Authentication_ForgotPassword);
+            TapLabel(Current, ApplicationMessages.Authentication_ForgotPassword);
             Said(ApplicationMessages.Authentication_ResetPasswordSent_Content);
             Assert.Contains(email, FirebaseAuth.PasswordResetEmails);
         }

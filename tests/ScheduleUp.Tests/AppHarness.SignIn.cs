@@ -42,7 +42,7 @@ namespace ScheduleUp.Tests
         }
 
         /// <summary>Taps the label that shows this text.</summary>
-        public static void Tap(Element root, string text)
+        public static void TapLabel(Element root, string text)
         {
             var label = Find<Label>(root, l => l.Text == text);
             foreach (var tap in label.GestureRecognizers.OfType<TapGestureRecognizer>()) tap.SendTapped(label);

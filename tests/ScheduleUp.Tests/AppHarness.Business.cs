@@ -56,16 +56,6 @@ namespace ScheduleUp.Tests
             Run();
         }
 
-        /// <summary>Starts the app afresh and signs in with e-mail and password.</summary>
-        public static void SignIn(string email, string password = "secret1")
-        {
-            Start();
-            var login = Current;
-            Type(login, ApplicationMessages.Screen_ClientPage_EmailPlaceholder, email);
-            Type(login, ApplicationMessages.LoginPage_PasswordPlaceholder, password);
-            Press(login, ApplicationMessages.LoginPage_LogIn);
-        }
-
         /// <summary>The signed-in user's licence as a paid Corporate licence with these limits would set it.</summary>
         public static void GiveLicence(int companies, int employees)
         {
@@ -101,7 +91,9 @@ namespace ScheduleUp.Tests
             var employee = RegisterOwner("employee");
             GiveLicence(2, 1);
             JoinWithCode(code);
-            SignIn(owner);
+            Start();
+            SignIn(owner, "secret1");
+            ShownMainPage();
             return (owner, employee);
         }
     }

@@ -24,14 +24,6 @@ namespace ScheduleUp.Tests
             Press(page, ApplicationMessages.Screen_RegisterPage_Title);
         }
 
-        /// <summary>Signs up a new owner (AppHarness.RegisterOwner) and waits for the menu; returns the e-mail.</summary>
-        public static string NewOwner()
-        {
-            var email = RegisterOwner();
-            ShownMainPage();
-            return email;
-        }
-
         /// <summary>Types the e-mail and password into LoginPage and presses Log in.</summary>
         public static void SignIn(string email, string password)
         {

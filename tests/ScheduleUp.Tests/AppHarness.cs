@@ -40,20 +40,15 @@ namespace ScheduleUp.Tests
 
         /// <summary>
         /// Signs up a new owner through LoginPage and RegisterPage; the app then makes the owner's first
-        /// company and shows the menu. Returns the e-mail address.
+        /// company and shows the menu, which is waited for. Returns the e-mail address.
         /// </summary>
         public static string RegisterOwner(string name = "owner", string password = "secret1")
         {
             var email = NewEmail(name);
             Start();
             Press(Current, ApplicationMessages.LoginPage_NoAccount);
-            var register = CurrentPage<ScheduleUp.Views.RegisterPage>();
-            Type(register, ApplicationMessages.Screen_ClientPage_FirstNamePlaceholder, "Ana");
-            Type(register, ApplicationMessages.Screen_ClientPage_LasttNamePlaceholder, "Pop");
-            Type(register, ApplicationMessages.Screen_ClientPage_EmailPlaceholder, email);
-            Type(register, ApplicationMessages.LoginPage_PasswordPlaceholder, password);
-            Type(register, ApplicationMessages.RegisterPage_ReTypePasswordPlaceholder, password);
-            Press(register, ApplicationMessages.Screen_RegisterPage_Title);
+            SignUp(CurrentPage<ScheduleUp.Views.RegisterPage>(), email, password, password);
+            ShownMainPage();
             return email;
         }
 

@@ -109,7 +109,9 @@ namespace ScheduleUp.Tests
             AppHarness.Toolbar(page, 0);
             Assert.Equal(company, BaseViewModel.Connection.CurrentUser.MainCompanyID);
 
-            AppHarness.SignIn(owner);
+            AppHarness.Start();
+            AppHarness.SignIn(owner, "secret1");
+            AppHarness.ShownMainPage();
             var employees = (EmployeePage)AppHarness.OpenMenu(MenuItemType.Employee);
             Assert.Contains(employees.ViewModel.PersonsGrouped.SelectMany(g => g), e => e.Email == employee);
         }

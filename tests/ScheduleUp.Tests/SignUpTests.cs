@@ -46,7 +46,7 @@ namespace ScheduleUp.Tests
         [Fact]
         public void AnOwnerSignsInWithEmailAndPassword()
         {
-            var email = NewOwner();
+            var email = RegisterOwner();
             Start();
             SignIn(email, "wrong-password");
             Said(ApplicationMessages.Authentication_InvalidEmail(""));
@@ -83,7 +83,7 @@ namespace ScheduleUp.Tests
         [Fact]
         public void FacebookRegistersANewUserAndRefusesAnEmailOfAnotherProvider()
         {
-            var taken = NewOwner();
+            var taken = RegisterOwner();
             Start();
             LoginManager.TestAccount = new FacebookTestAccount(Guid.NewGuid().ToString("N"), "Fay", "Bee", taken);
             Press(Current, ApplicationMessages.LoginPage_LogInWithFacebook);
@@ -101,7 +101,7 @@ namespace ScheduleUp.Tests
         [Fact]
         public void ResetPasswordSendsTheMail()
         {
-            var email = NewOwner();
+            var email = RegisterOwner();
             Start();
             TapLabel(Current, ApplicationMessages.Authentication_ForgotPassword);
             Said(ApplicationMessages.Authentication_EmptyResetPassword_Content);
@@ -115,7 +115,7 @@ namespace ScheduleUp.Tests
         [Fact]
         public void TheFirstStartMakesTheOwnersCompanyAndShowsTheOwnersMenu()
         {
-            NewOwner();
+            RegisterOwner();
             Assert.IsType<AppointmentsPage>(((Xamarin.Forms.NavigationPage)ShownMainPage().Detail).CurrentPage);
             var user = BaseViewModel.Connection.CurrentUser;
             var company = Company(user.MainCompanyID);
@@ -139,7 +139,7 @@ namespace ScheduleUp.Tests
         [Fact]
         public void TheNextStartSignsInSilentlyToTheMenu()
         {
-            var email = NewOwner();
+            var email = RegisterOwner();
             Start(keepSignIn: true);
             ShownMainPage();
             Assert.Equal(email, BaseViewModel.Connection.CurrentUser.Email);
@@ -151,7 +151,7 @@ namespace ScheduleUp.Tests
         [Fact]
         public void RegisterPageAndLoginPageRefuseWhatTheyCheck()
         {
-            var taken = NewOwner();
+            var taken = RegisterOwner();
             Start();
             var login = CurrentPage<LoginPage>();
             foreach (var (email, password, expected) in new[]

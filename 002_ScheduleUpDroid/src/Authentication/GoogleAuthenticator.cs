@@ -205,9 +205,9 @@ namespace ScheduleUp.Droid.Authentication
                     }
                     else
                     {
-                        // The stored picture is refreshed only when the Google photo URL differs
+                        // The stored picture is refreshed only when a Google photo URL differs
                         // from it.
-                        String newGooglePictureUrl = result.PhotoUrl.ToString();
+                        String newGooglePictureUrl = result.PhotoUrl?.ToString() ?? user.Picture.OriginalString;
                         if (_authManager.changedProfilePicture(newGooglePictureUrl, user))
                         {
                             await _authManager.updateProfilePicture(newGooglePictureUrl, user);

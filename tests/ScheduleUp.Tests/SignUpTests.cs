@@ -66,13 +66,13 @@ namespace ScheduleUp.Tests
             Press(Current, ApplicationMessages.LoginPage_LogInWithGoogle);
             Said(ApplicationMessages.Authentication_FailedToSignIn);
 
-            GoogleSignIn.TestAccount = new GoogleSignInAccount(email, "Gia", "Ion", "https://example.com/gia.png");
+            GoogleSignIn.TestAccount = new GoogleSignInAccount(email, "Gia", "Ion", null);
             Press(Current, ApplicationMessages.LoginPage_LogInWithGoogle);
             ShownMainPage();
             var user = BaseViewModel.Connection.CurrentUser;
             Assert.Equal((AuthenticationType.Google, LicenseType.Trial), (user.AuthenticationType, user.Licensing.ActiveLicenseType));
 
-            // The next sign-in finds the user it registered.
+            // The next sign-in finds the user it registered, though the account has no photo.
             Start();
             Press(Current, ApplicationMessages.LoginPage_LogInWithGoogle);
             ShownMainPage();

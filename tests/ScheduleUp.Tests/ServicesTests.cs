@@ -46,7 +46,9 @@ namespace ScheduleUp.Tests
             AppHarness.CurrentPage<ServicesPage>();
             Assert.Null(Stored(colour.Id));
 
-            AppHarness.SignIn(employee);
+            AppHarness.Start();
+            AppHarness.SignIn(employee, "secret1");
+            AppHarness.ShownMainPage();
             AppHarness.Fab(AppHarness.OpenMenu(MenuItemType.Services));
             Assert.Equal(M.Screen_Services_UnableToAddService, AppHarness.ShownDialogs().Last().Message);
         }

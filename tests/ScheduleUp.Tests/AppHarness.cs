@@ -34,7 +34,8 @@ namespace ScheduleUp.Tests
             ApplicationMessages.SelectedLanguage = LanguageType.English;
             var activity = new MainActivity();
             activity.PerformCreate(null);
-            Run();
+            // SilentLoginPage hands the sign-in to the thread pool, which may take longer than a quiet main thread.
+            RunUntil(() => !(Current is ScheduleUp.Views.SilentLoginPage));
             return activity;
         }
 

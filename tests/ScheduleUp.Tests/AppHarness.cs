@@ -27,6 +27,8 @@ namespace ScheduleUp.Tests
                 Application.Current.Properties.Remove("AuthenticationManagerType");
                 Application.Current.SavePropertiesAsync().Wait();
             }
+            // A new start of the app: the employee picked in an earlier run is not remembered.
+            ScheduleUp.ViewModels.BaseViewModel.SelectedEmployee = null;
             Dialogs.Handler = Dialogs.PrintAndAccept;
             lock (Dialogs.Shown) Dialogs.Shown.Clear();
             ApplicationMessages.SelectedLanguage = LanguageType.English;

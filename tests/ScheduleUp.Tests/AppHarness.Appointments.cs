@@ -1,0 +1,80 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Firebase.Firestore;
+using ScheduleUp.Models;
+using ScheduleUp.Services;
+using ScheduleUp.Views;
+using ScheduleUp.Views.BaseViews;
+using Xamarin.Forms;
+
+namespace ScheduleUp.Tests
+{
+    public static partial class AppHarness
+    {
+        /// <summary>The week page on screen (the parent of the day tab shown).</summary>
+        public static AppointmentsPage WeekPage => (AppointmentsPage)Current.Parent;
+
+        /// <summary>Picks this entry of the side menu, then runs the main thread.</summary>
+        public static void ChooseMenu(MenuItemType id)
+        {
+            var menu = Find<CollectionView>(((MainPage)Application.Current.MainPage).Master);
+            menu.SelectedItem = ((IEnumerable)menu.ItemsSource).Cast<HomeMenuItem>().Single(i => i.Id == id);
+            Run();
+        }
+
+        /// <summary>Taps the floating add button of the page, then runs the main thread.</summary>
+        public static void PressFab(Page page)
+        {
+            (page is CustomTabsTabbedPage tabs ? tabs.FabClicked : ((FabContentPage)page).FabClicked)();
+            Run();
+        }
+
+        /// <summary>Presses the toolbar item showing this icon ("save", "delete"), then runs the main thread.</summary>
+        public static void PressToolbarIcon(Page page, string icon)
+        {
+            ((IMenuItemController)page.ToolbarItems.First(t => ((FileImageSource)t.IconImageSource).File.Contains(icon))).Activate();
+            Run();
+        }
+
+        /// <summary>Taps the label (or frame) that carries a tap gesture and matches, then runs the main thread.</summary>
+        public static void TapView(Element root, Func<View, bool> match)
+        {
+            var view = Descendants(root).OfType<View>().First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && match(v));
+            view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+            Run();
+        }
+
+        /// <summary>Selects this item in the page's (first) list, as a tap on its row does, then runs the main thread.</summary>
+        public static void Select(Element root, object item)
+        {
+            Find<SelectableItemsView>(root).SelectedItem = item;
+            Run();
+        }
+
+        /// <summary>A client of the owner's company with this telephone, kept in the app's client store.</summary>
+        public static Client AddClient(string first, string telephone)
+        {
+            var client = new Client { FirstName = first, LastName = "Test", TelephoneNumber = telephone, Type = ClientType.Person };
+            Task.Run(() => DependencyService.Get<IClientStore>().AddItemAsync(client)).Wait();
+            return client;
+        }
+
+        /// <summary>Runs an async call of the app off the main thread and returns its result.</summary>
+        public static T Off<T>(Func<Task<T>> call) => Task.Run(call).Result;
+
+        /// <summary>The messages queued in the Firestore stand-in for this telephone number.</summary>
+        public static List<TextMessage> QueuedMessages(string telephone) =>
+            ((QuerySnapshot)Android.Gms.Tasks.TasksClass.Await(FirebaseFirestore.Instance.Collection("Messages")
+                .WhereEqualTo("DestinationTelephoneNumber", telephone).Get())).Documents
+                .Select(d => ScheduleUp.Droid.Extensions.FirestoreConverters.toTextMessage(d)).ToList();
+
+        /// <summary>The owner's appointments kept in Companies/{MainCompanyID}/Appointments.</summary>
+        public static List<Appointment> StoredAppointments() =>
+            ((QuerySnapshot)Android.Gms.Tasks.TasksClass.Await(FirebaseFirestore.Instance.Collection("Companies")
+                .Document(ScheduleUp.ViewModels.BaseViewModel.Connection.CurrentUser.MainCompanyID).Collection("Appointments").Get())).Documents
+                .Select(d => ScheduleUp.Droid.Extensions.FirestoreConverters.toAppointment(d)).ToList();
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ScheduleUp.Models;
+using ScheduleUp.ViewModels;
+using ScheduleUp.Views;
+using Syncfusion.SfCalendar.XForms;
+using Xamarin.Forms;
+using Xunit;
+using H = ScheduleUp.Tests.AppHarness;
+
+namespace ScheduleUp.Tests
+{
+    public class AppointmentsTests
+    {
+        static string MonthName(DateTime d) => ApplicationMessages.Month_Long_1 == null ? null :
+            new[] { ApplicationMessages.Month_Long_1, ApplicationMessages.Month_Long_2, ApplicationMessages.Month_Long_3, ApplicationMessages.Month_Long_4,
+                    ApplicationMessages.Month_Long_5, ApplicationMessages.Month_Long_6, ApplicationMessages.Month_Long_7, ApplicationMessages.Month_Long_8,
+                    ApplicationMessages.Month_Long_9, ApplicationMessages.Month_Long_10, ApplicationMessages.Month_Long_11, ApplicationMessages.Month_Long_12 }[d.Month - 1];
+
+        static List<Appointment> Tab(AppointmentsPage week, int i) => ((DaySchedule)week.Children[i].BindingContext).Appointments.ToList();
+
+        [Fact]
+        public void TheWeekShowsADayPerTabAndJumpsToAnotherDate()
+        {
+            H.RegisterOwner();
+            var week = H.WeekPage;
+            var vm = (AppointmentViewModel)week.BindingContext;
+
+            Assert.Equal(7, week.Children.Count);
+            Assert.Equal(MonthName(DateTime.Today), week.Title);
+            Assert.Equal(MonthName(DateTime.Today) + " " + DateTime.Today.Year, vm.MonthAndYear);
+            Assert.Equal(ApplicationMessages.TestAppointmentMessage, Tab(week, 0).Single().ServiceDescription);
+            Assert.All(Enumerable.Range(1, 6), i => Assert.Empty(Tab(week, i)));
+
+            // A swipe to the third tab moves the selected day (where the add button books) two days on.
+            week.CurrentPage = week.Children[2];
+            H.Run();
+            Assert.Equal(DateTime.Today.AddDays(2), vm.SelectedDate);
+
+            // The month label opens the calendar; a day picked there starts the week.
+            var target = DateTime.Today.AddDays(40);
+            H.TapView(NavigationPage.GetTitleView(week), v => v is Label l && l.Text == vm.MonthAndYear);
+            H.Find<SfCalendar>(H.CurrentPage<SelectDate>()).Tap(target.AddHours(9));
+            H.Run();
+            Assert.Same(week, H.WeekPage);
+            Assert.Same(week.Children[0], week.CurrentPage);
+            Assert.Equal(target, vm.StartOfWeekDate);
+            Assert.Equal(MonthName(target) + " " + target.Year, vm.MonthAndYear);
+            Assert.All(Enumerable.Range(0, 7), i => Assert.Empty(Tab(week, i)));
+        }
+
+        [Fact]
+        public void AnOwnerBooksAClientForAServiceAndTheTextsAreQueued()
+        {
+            H.RegisterOwner();
+            var client = H.AddClient("Ion", "0722" + new Random().Next(100000, 999999));
+            var week = H.WeekPage;
+            week.CurrentPage = week.Children[3];
+            H.Run();
+
+            H.PressFab(week);
+            var clients = H.CurrentPage<ClientsPage>();
+            H.Select(clients, clients.ViewModel.Clients.Single(c => c.Id == client.Id));
+            var services = H.CurrentPage<ServicesPage>();
+            services.ViewModel.AvailableServices.Single().IsMultipleServiceSelected = true;
+            H.PressFab(services);
+
+            var detail = H.CurrentPage<AppointmentDetailPage>();
+            var day = DateTime.Today.AddDays(3);
+            Assert.Equal(day, detail.ViewModel.Item.AppointmentDate);
+            Assert.Equal("Ion Test", detail.ViewModel.Item.ClientOrCompanyName);
+            Assert.Equal("100", detail.ViewModel.Item.Price);
+            var times = H.Descendants(detail).OfType<TimePicker>().ToList();
+            times[0].Time = new TimeSpan(10, 0, 0);
+            Assert.Equal(new TimeSpan(10, 30, 0), times[1].Time);
+
+            // The harmless mistake: a stop before the start is refused and nothing is stored.
+            times[1].Time = new TimeSpan(9, 0, 0);
+            H.PressToolbarIcon(detail, "save");
+            Assert.Equal(ApplicationMessages.Screen_AppointmentDetail_Invalid_Time_Selection, Xamarin.Forms.Platform.Android.Dialogs.Last.Message);
+            Assert.Same(detail, H.Current);
+
+            times[1].Time = new TimeSpan(11, 0, 0);
+            H.PressToolbarIcon(detail, "save");
+            Assert.Same(week, H.WeekPage);
+            var stored = H.StoredAppointments().Single(a => a.ClientID == client.Id);
+            Assert.Equal((day, new TimeSpan(10, 0, 0), new TimeSpan(11, 0, 0)), (stored.AppointmentDate, stored.StartTime, stored.StopTime));
+            Assert.Contains(Tab(week, 3), a => a.Id == stored.Id);
+
+            var messages = H.QueuedMessages(client.TelephoneNumber);
+            Assert.Equal(new[] { MessageType.Confirmation, MessageType.Reminder }, messages.Select(m => m.MessageType).OrderBy(t => t));
+            Assert.Equal(day.AddDays(-1), messages.Single(m => m.MessageType == MessageType.Reminder).AppointmentDate);
+        }
+    }
+}

@@ -92,5 +92,53 @@ namespace ScheduleUp.Tests
             Assert.Equal(new[] { MessageType.Confirmation, MessageType.Reminder }, messages.Select(m => m.MessageType).OrderBy(t => t));
             Assert.Equal(day.AddDays(-1), messages.Single(m => m.MessageType == MessageType.Reminder).AppointmentDate);
         }
+    
+        /// <summary>An appointment of the owner's employee kept through the app's store (as a booking made earlier).</summary>
+        static Appointment Book(DateTime day, int hour, Client client = null, Action<Appointment> more = null)
+        {
+            var a = new Appointment { AppointmentDate = day, EmployeeID = BaseViewModel.SelectedEmployee.Id, ServiceDescription = "Cut",
+                                      UserAssociatedWithEmployeeID = BaseViewModel.Connection.CurrentUser.ID, Price = "50", AmountPaid = "50",
+                                      ClientOrCompanyName = client?.ClientOrCompanyName, Telephone = client?.TelephoneNumber, ClientID = client?.Id };
+            a.StartTime = new TimeSpan(hour, 0, 0);
+            a.StopTime = new TimeSpan(hour, 30, 0);
+            more?.Invoke(a);
+            a.BuildAppointmentSnapshots();
+            H.Off(() => DependencyService.Get<ScheduleUp.Services.IAppointmentStore>().AddItemAsync(a));
+            return a;
+        }
+
+        static void ShowTab(AppointmentsPage week, int i)
+        {
+            week.CurrentPage = week.Children[i];
+            H.Run();
+        }
+
+        [Fact]
+        public void TheMonthShowsItsSixWeeksAndTheRecurringAppointments()
+        {
+            H.RegisterOwner();
+            var weekly = Book(DateTime.Today.AddDays(-14), 12, null, a => { a.IsRecursive = true; a.HolidayEndDate = DateTime.Today.AddDays(100); });
+            var later = Book(DateTime.Today.AddDays(60), 9);
+
+            H.ChooseMenu(MenuItemType.AppointmentsPerMonth);
+            var month = H.CurrentPage<AppointmentsMonthPage>();
+            var schedule = H.Find<Syncfusion.SfSchedule.XForms.SfSchedule>(month);
+            schedule.ShowMonth(DateTime.Today);
+            H.Run();
+
+            var first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            first = first.AddDays(-(int)first.DayOfWeek);
+            var shown = schedule.DataSource.Cast<Appointment>().ToList();
+            Assert.Equal(MonthName(DateTime.Today) + " " + DateTime.Today.Year, month.ViewModel.MonthAndYear);
+            Assert.Contains(shown, a => a.ServiceDescription == ApplicationMessages.TestAppointmentMessage);
+            Assert.DoesNotContain(shown, a => a.Id == later.Id);
+            Assert.Equal(weekly.AppointmentsSnapshots.Select(s => s.AppointmentDate).Where(d => d >= first.AddDays(-1) && d <= first.AddDays(42)),
+                         shown.Where(a => a.Id == weekly.Id).Select(a => a.AppointmentDate).OrderBy(d => d));
+
+            // A tap on today opens its appointments inline; the add button then books on that day.
+            var style = schedule.TapCell(DateTime.Today);
+            Assert.Equal(Color.White, style.TextColor);
+            Assert.Equal(DateTime.Today, month.ViewModel.UserSelectedDate);
+        }
     }
 }

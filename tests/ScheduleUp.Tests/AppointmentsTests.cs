@@ -6,6 +6,7 @@ using ScheduleUp.ViewModels;
 using ScheduleUp.Views;
 using Syncfusion.SfCalendar.XForms;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using H = ScheduleUp.Tests.AppHarness;
 
@@ -78,7 +79,7 @@ namespace ScheduleUp.Tests
             // The harmless mistake: a stop before the start is refused and nothing is stored.
             times[1].Time = new TimeSpan(9, 0, 0);
             H.PressToolbarIcon(detail, "save");
-            Assert.Equal(ApplicationMessages.Screen_AppointmentDetail_Invalid_Time_Selection, Xamarin.Forms.Platform.Android.Dialogs.Last.Message);
+            Assert.Equal(ApplicationMessages.Screen_AppointmentDetail_Invalid_Time_Selection, Dialogs.Last.Message);
             Assert.Same(detail, H.Current);
 
             times[1].Time = new TimeSpan(11, 0, 0);
@@ -98,7 +99,7 @@ namespace ScheduleUp.Tests
         {
             var a = new Appointment { AppointmentDate = day, EmployeeID = BaseViewModel.SelectedEmployee.Id, ServiceDescription = "Cut",
                                       UserAssociatedWithEmployeeID = BaseViewModel.Connection.CurrentUser.ID, Price = "50", AmountPaid = "50",
-                                      ClientOrCompanyName = client?.ClientOrCompanyName, Telephone = client?.TelephoneNumber, ClientID = client?.Id };
+                                      ClientOrCompanyName = client?.ClientOrCompanyName ?? "Walk-in", Telephone = client?.TelephoneNumber, ClientID = client?.Id };
             a.StartTime = new TimeSpan(hour, 0, 0);
             a.StopTime = new TimeSpan(hour, 30, 0);
             more?.Invoke(a);
@@ -139,6 +140,79 @@ namespace ScheduleUp.Tests
             var style = schedule.TapCell(DateTime.Today);
             Assert.Equal(Color.White, style.TextColor);
             Assert.Equal(DateTime.Today, month.ViewModel.UserSelectedDate);
+        }
+    
+        static DateTime TextDay => DateTime.Now.TimeOfDay > new TimeSpan(21, 0, 0) ? DateTime.Today.AddDays(1) : DateTime.Today;
+
+        [Fact]
+        public void AnOwnerReschedulesRecordsAPaymentAndCancels()
+        {
+            H.RegisterOwner();
+            var client = H.AddClient("Maria", "0733" + new Random().Next(100000, 999999));
+            var booked = Book(DateTime.Today.AddDays(2), 14, client);
+            var week = H.WeekPage;
+            ShowTab(week, 2);
+
+            H.Select(week.Children[2], Tab(week, 2).Single(a => a.Id == booked.Id));
+            var detail = H.CurrentPage<AppointmentDetailPage>();
+            var day = DateTime.Today.AddDays(4);
+            H.Descendants(detail).OfType<DatePicker>().First().Date = day;
+            H.Descendants(detail).OfType<Entry>().ElementAt(1).Text = "20";   // the amount still due
+            H.PressToolbarIcon(detail, "save");
+            Assert.Same(week, H.WeekPage);
+            var stored = H.StoredAppointments().Single(a => a.Id == booked.Id);
+            Assert.Equal((day, "20"), (stored.AppointmentDate, stored.AmountPaid));
+            var texts = H.QueuedMessages(client.TelephoneNumber);
+            Assert.Equal(2, texts.Count);
+            Assert.Equal(day.AddDays(-1), texts.Single(m => m.MessageType == MessageType.Reminder).AppointmentDate);
+
+            ShowTab(week, 4);
+            H.Select(week.Children[4], Tab(week, 4).Single(a => a.Id == booked.Id));
+            detail = H.CurrentPage<AppointmentDetailPage>();
+            // The harmless mistake: the delete is not confirmed, so nothing goes.
+            H.Answer(d => d.Cancel ?? d.Accept);
+            H.PressToolbarIcon(detail, "delete");
+            Assert.Single(H.StoredAppointments(), a => a.Id == booked.Id);
+
+            H.Answer(d => d.Accept);
+            H.PressToolbarIcon(detail, "delete");
+            Assert.Same(week, H.WeekPage);
+            Assert.DoesNotContain(H.StoredAppointments(), a => a.Id == booked.Id);
+            var cancel = H.QueuedMessages(client.TelephoneNumber).Single();
+            Assert.Equal((MessageType.Cancelation, TextDay), (cancel.MessageType, cancel.AppointmentDate));
+        }
+
+        [Fact]
+        public void AnOwnerMakesAnAppointmentWeeklyThenCancelsOneAndAllLaterOnes()
+        {
+            H.RegisterOwner();
+            var booked = Book(DateTime.Today.AddDays(1), 16);
+            var week = H.WeekPage;
+            ShowTab(week, 1);
+            H.Select(week.Children[1], Tab(week, 1).Single(a => a.Id == booked.Id));
+            var detail = H.CurrentPage<AppointmentDetailPage>();
+            H.TapView(detail, v => v is Label l && l.Text == ApplicationMessages.Screen_AppointmentDetails_NoRepeatMessage);
+            Assert.Equal(1, H.Find<Picker>(detail).SelectedIndex);   // weeks
+            H.Descendants(detail).OfType<DatePicker>().Last().Date = DateTime.Today.AddDays(22);
+            H.PressToolbarIcon(detail, "save");
+            var days = H.StoredAppointments().Single(a => a.Id == booked.Id).AppointmentsSnapshots.Select(s => (s.AppointmentDate - DateTime.Today).Days);
+            Assert.Equal(new[] { 1, 8, 15, 22 }, days);
+
+            void Cancel(int inDays, Func<Dialog, string> answer)
+            {
+                H.TapView(NavigationPage.GetTitleView(week), v => v is Label);
+                H.Find<SfCalendar>(H.CurrentPage<SelectDate>()).Tap(DateTime.Today.AddDays(inDays));
+                H.Run();
+                H.Select(week.Children[0], Tab(week, 0).Single(a => a.Id == booked.Id));
+                H.Answer(answer);
+                H.PressToolbarIcon(H.CurrentPage<AppointmentDetailPage>(), "delete");
+            }
+            Cancel(8, d => d.Cancel == ApplicationMessages.Screen_AppointmentDetails_DeleteFutureRecursiveAppointments_JustThisOne ? d.Cancel : d.Accept);
+            Assert.Equal(new[] { 1, 15, 22 }, H.StoredAppointments().Single(a => a.Id == booked.Id).AppointmentsSnapshots.Select(s => (s.AppointmentDate - DateTime.Today).Days));
+            Cancel(15, d => d.Accept);
+            var left = H.StoredAppointments().Single(a => a.Id == booked.Id);
+            Assert.Equal(new[] { 1 }, left.AppointmentsSnapshots.Select(s => (s.AppointmentDate - DateTime.Today).Days));
+            Assert.Equal(DateTime.Today.AddDays(1), left.AppointmentDate);
         }
     }
 }

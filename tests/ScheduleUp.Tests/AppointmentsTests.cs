@@ -214,5 +214,89 @@ namespace ScheduleUp.Tests
             Assert.Equal(new[] { 1 }, left.AppointmentsSnapshots.Select(s => (s.AppointmentDate - DateTime.Today).Days));
             Assert.Equal(DateTime.Today.AddDays(1), left.AppointmentDate);
         }
+    
+        /// <summary>What AppointmentDetailPage's save finds wrong with a new booking of the owner on this day and time.</summary>
+        static List<(ValidationResultType, string)> Check(DateTime day, int fromHour, int fromMinute, int toHour, int toMinute)
+        {
+            var a = new Appointment { AppointmentDate = day, EmployeeID = BaseViewModel.SelectedEmployee.Id, ClientOrCompanyName = "New" };
+            a.StartTime = new TimeSpan(fromHour, fromMinute, 0);
+            a.StopTime = new TimeSpan(toHour, toMinute, 0);
+            var vm = new AppointmentDetailViewModel(a, true, false);
+            return H.Off(() => vm.ValidateModel(true)).Select(m => (m.MessageType, m.MessageText)).ToList();
+        }
+
+        [Fact]
+        public void ABookingIsRefusedOnAHolidayTooFarBackOrOverTheBasicCapAndWarnedOfOverlapsAndPastDays()
+        {
+            H.RegisterOwner();
+            var today = DateTime.Today;
+            Book(today.AddDays(3), 0, null, a => { a.IsHoliday = true; a.HolidayEndDate = today.AddDays(6); });
+            Book(today.AddDays(10), 10);   // 10:00 - 10:30
+            var error = ValidationResultType.Error;
+            var warning = ValidationResultType.Warning;
+
+            Assert.Equal(new[] { (error, ApplicationMessages.Screen_AppointmentDetail_Invalid_HolidayTime) }, Check(today.AddDays(5), 9, 0, 10, 0));
+            Assert.Empty(Check(today.AddDays(7), 9, 0, 10, 0));
+            Assert.Equal(new[] { (warning, string.Format(ApplicationMessages.Screen_AppointmentDetail_OverlapAppointments, "10:00 - 10:30")) },
+                         Check(today.AddDays(10), 10, 15, 11, 0));
+            Assert.Empty(Check(today.AddDays(10), 10, 30, 11, 0));   // touching is no overlap
+            Assert.Equal(new[] { (warning, ApplicationMessages.Screen_AppointmentDetail_Invalid_Date_Selection) }, Check(today.AddDays(-1), 9, 0, 10, 0));
+            Assert.Contains((error, ApplicationMessages.Screen_AppointmentDetail_LimitDateExceeded), Check(today.AddDays(-40), 9, 0, 10, 0));
+            Assert.Contains((error, ApplicationMessages.Screen_AppointmentDetail_Invalid_Time_Selection), Check(today.AddDays(7), 11, 0, 10, 0));
+
+            // When the trial has ended the owner is on Basic, which caps the appointments of a day.
+            BaseViewModel.Connection.CurrentUser.Licensing.ExpiryDate = DateTime.Now.AddDays(-1);
+            Book(today.AddDays(10), 14);
+            Assert.Empty(Check(today.AddDays(11), 9, 0, 10, 0));
+            Assert.Equal(new[] { (error, ApplicationMessages.Screen_AppointmentDetail_ExeddedTheNumberOfAppointmentsForToday) }, Check(today.AddDays(10), 16, 0, 17, 0));
+        }
+
+        [Theory]
+        [InlineData(0, "2", "2030-03-16", "2030-03-10 2030-03-12 2030-03-14 2030-03-16")]
+        [InlineData(1, "1", "2030-03-30", "2030-03-10 2030-03-17 2030-03-24")]
+        [InlineData(1, "2", "2030-04-06", "2030-03-10 2030-03-24")]
+        [InlineData(2, "1", "2030-06-10", "2030-03-10 2030-04-10 2030-05-10 2030-06-10")]
+        [InlineData(3, "1", "2032-03-10", "2030-03-10 2031-03-10 2032-03-10")]
+        [InlineData(1, "x", "2030-06-10", "2030-03-10")]
+        public void ARecurringAppointmentExpandsToOneOccurrenceEachIntervalUntilItsEnd(int repeatType, string interval, string until, string expected)
+        {
+            var a = new Appointment { AppointmentDate = new DateTime(2030, 3, 10), IsRecursive = true, SelectedRepetitonTypeIndex = repeatType,
+                                      RepetitionInterval = interval, HolidayEndDate = DateTime.Parse(until), Price = "30", AmountPaid = "30" };
+            a.BuildAppointmentSnapshots();
+            Assert.Equal(expected, string.Join(" ", a.AppointmentsSnapshots.Select(s => s.AppointmentDate.ToString("yyyy-MM-dd"))));
+
+            // The occurrences of a range are copies on their own day; the series keeps its first day.
+            var inRange = a.GetSnapshots(new DateTime(2030, 3, 11), DateTime.Parse(until));
+            Assert.Equal(a.AppointmentsSnapshots.Skip(1).Select(s => s.AppointmentDate), inRange.Select(o => o.AppointmentDate));
+            Assert.Equal(new DateTime(2030, 3, 10), a.AppointmentDate);
+        }
+
+        [Fact]
+        public void ABookingQueuesAConfirmationAndAReminderTheDayBeforeAndACancellationWhenDeleted()
+        {
+            H.RegisterOwner();
+            var store = DependencyService.Get<ScheduleUp.Services.IAppointmentStore>();
+            var today = DateTime.Today;
+            List<TextMessage> TextsFor(DateTime day, int hour, Action<Appointment> more = null)
+            {
+                var client = H.AddClient("Dan", "0744" + new Random().Next(100000, 999999));
+                Book(day, hour, client, more);
+                return H.QueuedMessages(client.TelephoneNumber);
+            }
+            string Of(List<TextMessage> texts) => string.Join(" ", texts.OrderBy(m => m.MessageType).Select(m => $"{m.MessageType}:{(m.AppointmentDate - today).Days}"));
+            var textDay = (TextDay - today).Days;
+
+            Assert.Equal($"Confirmation:{textDay} Reminder:4", Of(TextsFor(today.AddDays(5), 10)));
+            Assert.Equal($"Confirmation:{textDay}", Of(TextsFor(today.AddDays(1), 10)));
+            Assert.Equal("", Of(TextsFor(today.AddDays(-1), 10)));
+            Assert.Equal("", Of(TextsFor(today.AddDays(5), 10, a => { a.IsHoliday = true; a.HolidayEndDate = today.AddDays(6); })));
+            if (DateTime.Now.Hour < 23)
+                Assert.Equal("Confirmation:0", Of(TextsFor(today, 23)));
+
+            var client = H.AddClient("Eva", "0755" + new Random().Next(100000, 999999));
+            var booked = Book(today.AddDays(5), 10, client);
+            H.Off(() => store.DeleteItemAsync(booked));
+            Assert.Equal($"Cancelation:{textDay}", Of(H.QueuedMessages(client.TelephoneNumber)));
+        }
     }
 }

@@ -14,7 +14,7 @@ namespace ScheduleUp.Tests
 {
     public class AppointmentsTests
     {
-        static string MonthName(DateTime d) => ApplicationMessages.Month_Long_1 == null ? null :
+        static string MonthName(DateTime d) =>
             new[] { ApplicationMessages.Month_Long_1, ApplicationMessages.Month_Long_2, ApplicationMessages.Month_Long_3, ApplicationMessages.Month_Long_4,
                     ApplicationMessages.Month_Long_5, ApplicationMessages.Month_Long_6, ApplicationMessages.Month_Long_7, ApplicationMessages.Month_Long_8,
                     ApplicationMessages.Month_Long_9, ApplicationMessages.Month_Long_10, ApplicationMessages.Month_Long_11, ApplicationMessages.Month_Long_12 }[d.Month - 1];
@@ -27,17 +27,16 @@ namespace ScheduleUp.Tests
             H.RegisterOwner();
             var week = H.WeekPage;
             var vm = (AppointmentViewModel)week.BindingContext;
-
             Assert.Equal(7, week.Children.Count);
             Assert.Equal(MonthName(DateTime.Today), week.Title);
             Assert.Equal(MonthName(DateTime.Today) + " " + DateTime.Today.Year, vm.MonthAndYear);
-            Assert.Equal(ApplicationMessages.TestAppointmentMessage, Tab(week, 0).Single().ServiceDescription);
-            Assert.All(Enumerable.Range(1, 6), i => Assert.Empty(Tab(week, i)));
 
-            // A swipe to the third tab moves the selected day (where the add button books) two days on.
-            week.CurrentPage = week.Children[2];
-            H.Run();
+            // A swipe to the third tab moves the selected day (where the add button books) two days on, and reloads.
+            var booked = Book(DateTime.Today.AddDays(1), 9);
+            ShowTab(week, 2);
             Assert.Equal(DateTime.Today.AddDays(2), vm.SelectedDate);
+            Assert.Equal(booked.Id, Tab(week, 1).Single().Id);
+            Assert.All(Enumerable.Range(2, 5), i => Assert.Empty(Tab(week, i)));
 
             // The month label opens the calendar; a day picked there starts the week.
             var target = DateTime.Today.AddDays(40);
@@ -140,9 +139,11 @@ namespace ScheduleUp.Tests
             var style = schedule.TapCell(DateTime.Today);
             Assert.Equal(Color.White, style.TextColor);
             Assert.Equal(DateTime.Today, month.ViewModel.UserSelectedDate);
+            schedule.TapInlineAppointment(shown.Single(a => a.Id == weekly.Id && a.AppointmentDate == DateTime.Today));
+            Assert.Equal((weekly.Id, DateTime.Today), (H.CurrentPage<AppointmentDetailPage>().ViewModel.Item.Id, H.CurrentPage<AppointmentDetailPage>().ViewModel.Item.AppointmentDate));
         }
     
-        static DateTime TextDay => DateTime.Now.TimeOfDay > new TimeSpan(21, 0, 0) ? DateTime.Today.AddDays(1) : DateTime.Today;
+        static DateTime TextDay => new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second) > new TimeSpan(21, 0, 0) ? DateTime.Today.AddDays(1) : DateTime.Today;
 
         [Fact]
         public void AnOwnerReschedulesRecordsAPaymentAndCancels()

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -16,14 +15,6 @@ namespace ScheduleUp.Tests
     {
         /// <summary>The week page on screen (the parent of the day tab shown).</summary>
         public static AppointmentsPage WeekPage => (AppointmentsPage)Current.Parent;
-
-        /// <summary>Picks this entry of the side menu, then runs the main thread.</summary>
-        public static void ChooseMenu(MenuItemType id)
-        {
-            var menu = Find<CollectionView>(((MainPage)Application.Current.MainPage).Master);
-            menu.SelectedItem = ((IEnumerable)menu.ItemsSource).Cast<HomeMenuItem>().Single(i => i.Id == id);
-            Run();
-        }
 
         /// <summary>Taps the floating add button of the page, then runs the main thread.</summary>
         public static void PressFab(Page page)

@@ -120,7 +120,7 @@ namespace ScheduleUp.Tests
             var weekly = Book(DateTime.Today.AddDays(-14), 12, null, a => { a.IsRecursive = true; a.HolidayEndDate = DateTime.Today.AddDays(100); });
             var later = Book(DateTime.Today.AddDays(60), 9);
 
-            H.ChooseMenu(MenuItemType.AppointmentsPerMonth);
+            H.OpenMenu(MenuItemType.AppointmentsPerMonth);
             var month = H.CurrentPage<AppointmentsMonthPage>();
             var schedule = H.Find<Syncfusion.SfSchedule.XForms.SfSchedule>(month);
             schedule.ShowMonth(DateTime.Today);

@@ -56,8 +56,7 @@ namespace ScheduleUp.Tests
             H.RegisterOwner();
             var client = H.AddClient("Ion", "0722" + new Random().Next(100000, 999999));
             var week = H.WeekPage;
-            week.CurrentPage = week.Children[3];
-            H.Run();
+            ShowTab(week, 3);
 
             H.PressFab(week);
             var clients = H.CurrentPage<ClientsPage>();
@@ -92,7 +91,7 @@ namespace ScheduleUp.Tests
             Assert.Equal(new[] { MessageType.Confirmation, MessageType.Reminder }, messages.Select(m => m.MessageType).OrderBy(t => t));
             Assert.Equal(day.AddDays(-1), messages.Single(m => m.MessageType == MessageType.Reminder).AppointmentDate);
         }
-    
+
         /// <summary>An appointment of the owner's employee kept through the app's store (as a booking made earlier).</summary>
         static Appointment Book(DateTime day, int hour, Client client = null, Action<Appointment> more = null)
         {

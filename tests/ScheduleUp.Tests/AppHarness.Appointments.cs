@@ -30,21 +30,6 @@ namespace ScheduleUp.Tests
             Run();
         }
 
-        /// <summary>Taps the label (or frame) that carries a tap gesture and matches, then runs the main thread.</summary>
-        public static void TapView(Element root, Func<View, bool> match)
-        {
-            var view = Descendants(root).OfType<View>().First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && match(v));
-            view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
-            Run();
-        }
-
-        /// <summary>Selects this item in the page's (first) list, as a tap on its row does, then runs the main thread.</summary>
-        public static void Select(Element root, object item)
-        {
-            Find<SelectableItemsView>(root).SelectedItem = item;
-            Run();
-        }
-
         /// <summary>A client of the owner's company with this telephone, kept in the app's client store.</summary>
         public static Client AddClient(string first, string telephone)
         {

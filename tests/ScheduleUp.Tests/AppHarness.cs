@@ -27,6 +27,8 @@ namespace ScheduleUp.Tests
                 Application.Current.Properties.Remove("AuthenticationManagerType");
                 Application.Current.SavePropertiesAsync().Wait();
             }
+            // A service an earlier test started would go on sending in this one.
+            ScheduleUp.ViewModels.BaseViewModel.StopSMSService?.Invoke(null, null);
             // A new start of the app: the employee picked in an earlier run is not remembered.
             ScheduleUp.ViewModels.BaseViewModel.SelectedEmployee = null;
             Dialogs.Handler = Dialogs.PrintAndAccept;
@@ -40,20 +42,15 @@ namespace ScheduleUp.Tests
 
         /// <summary>
         /// Signs up a new owner through LoginPage and RegisterPage; the app then makes the owner's first
-        /// company and shows the menu. Returns the e-mail address.
+        /// company and shows the menu, which is waited for. Returns the e-mail address.
         /// </summary>
         public static string RegisterOwner(string name = "owner", string password = "secret1")
         {
             var email = NewEmail(name);
             Start();
             Press(Current, ApplicationMessages.LoginPage_NoAccount);
-            var register = CurrentPage<ScheduleUp.Views.RegisterPage>();
-            Type(register, ApplicationMessages.Screen_ClientPage_FirstNamePlaceholder, "Ana");
-            Type(register, ApplicationMessages.Screen_ClientPage_LasttNamePlaceholder, "Pop");
-            Type(register, ApplicationMessages.Screen_ClientPage_EmailPlaceholder, email);
-            Type(register, ApplicationMessages.LoginPage_PasswordPlaceholder, password);
-            Type(register, ApplicationMessages.RegisterPage_ReTypePasswordPlaceholder, password);
-            Press(register, ApplicationMessages.Screen_RegisterPage_Title);
+            SignUp(CurrentPage<ScheduleUp.Views.RegisterPage>(), email, password, password);
+            ShownMainPage();
             return email;
         }
 

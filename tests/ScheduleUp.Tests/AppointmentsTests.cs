@@ -40,7 +40,7 @@ namespace ScheduleUp.Tests
 
             // The month label opens the calendar; a day picked there starts the week.
             var target = DateTime.Today.AddDays(40);
-            H.TapView(NavigationPage.GetTitleView(week), v => v is Label l && l.Text == vm.MonthAndYear);
+            H.TapView(H.Find<Label>(NavigationPage.GetTitleView(week), l => l.Text == vm.MonthAndYear));
             H.Find<SfCalendar>(H.CurrentPage<SelectDate>()).Tap(target.AddHours(9));
             H.Run();
             Assert.Same(week, H.WeekPage);
@@ -60,7 +60,7 @@ namespace ScheduleUp.Tests
 
             H.PressFab(week);
             var clients = H.CurrentPage<ClientsPage>();
-            H.Select(clients, clients.ViewModel.Clients.Single(c => c.Id == client.Id));
+            H.Tap(H.Find<SelectableItemsView>(clients), clients.ViewModel.Clients.Single(c => c.Id == client.Id));
             var services = H.CurrentPage<ServicesPage>();
             services.ViewModel.AvailableServices.Single().IsMultipleServiceSelected = true;
             H.PressFab(services);
@@ -153,7 +153,7 @@ namespace ScheduleUp.Tests
             var week = H.WeekPage;
             ShowTab(week, 2);
 
-            H.Select(week.Children[2], Tab(week, 2).Single(a => a.Id == booked.Id));
+            H.Tap(H.Find<SelectableItemsView>(week.Children[2]), Tab(week, 2).Single(a => a.Id == booked.Id));
             var detail = H.CurrentPage<AppointmentDetailPage>();
             var day = DateTime.Today.AddDays(4);
             H.Descendants(detail).OfType<DatePicker>().First().Date = day;
@@ -167,7 +167,7 @@ namespace ScheduleUp.Tests
             Assert.Equal(day.AddDays(-1), texts.Single(m => m.MessageType == MessageType.Reminder).AppointmentDate);
 
             ShowTab(week, 4);
-            H.Select(week.Children[4], Tab(week, 4).Single(a => a.Id == booked.Id));
+            H.Tap(H.Find<SelectableItemsView>(week.Children[4]), Tab(week, 4).Single(a => a.Id == booked.Id));
             detail = H.CurrentPage<AppointmentDetailPage>();
             // The harmless mistake: the delete is not confirmed, so nothing goes.
             H.Answer(d => d.Cancel ?? d.Accept);
@@ -189,9 +189,9 @@ namespace ScheduleUp.Tests
             var booked = Book(DateTime.Today.AddDays(1), 16);
             var week = H.WeekPage;
             ShowTab(week, 1);
-            H.Select(week.Children[1], Tab(week, 1).Single(a => a.Id == booked.Id));
+            H.Tap(H.Find<SelectableItemsView>(week.Children[1]), Tab(week, 1).Single(a => a.Id == booked.Id));
             var detail = H.CurrentPage<AppointmentDetailPage>();
-            H.TapView(detail, v => v is Label l && l.Text == ApplicationMessages.Screen_AppointmentDetails_NoRepeatMessage);
+            H.TapView(H.Find<Label>(detail, l => l.Text == ApplicationMessages.Screen_AppointmentDetails_NoRepeatMessage));
             Assert.Equal(1, H.Find<Picker>(detail).SelectedIndex);   // weeks
             H.Descendants(detail).OfType<DatePicker>().Last().Date = DateTime.Today.AddDays(22);
             H.PressToolbarIcon(detail, "save");
@@ -200,10 +200,10 @@ namespace ScheduleUp.Tests
 
             void Cancel(int inDays, Func<Dialog, string> answer)
             {
-                H.TapView(NavigationPage.GetTitleView(week), v => v is Label);
+                H.TapView(H.Find<Label>(NavigationPage.GetTitleView(week)));
                 H.Find<SfCalendar>(H.CurrentPage<SelectDate>()).Tap(DateTime.Today.AddDays(inDays));
                 H.Run();
-                H.Select(week.Children[0], Tab(week, 0).Single(a => a.Id == booked.Id));
+                H.Tap(H.Find<SelectableItemsView>(week.Children[0]), Tab(week, 0).Single(a => a.Id == booked.Id));
                 H.Answer(answer);
                 H.PressToolbarIcon(H.CurrentPage<AppointmentDetailPage>(), "delete");
             }

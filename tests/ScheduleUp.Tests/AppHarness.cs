@@ -29,6 +29,8 @@ namespace ScheduleUp.Tests
             }
             // A service an earlier test started would go on sending in this one.
             ScheduleUp.ViewModels.BaseViewModel.StopSMSService?.Invoke(null, null);
+            // A new start of the app: the employee picked in an earlier run is not remembered.
+            ScheduleUp.ViewModels.BaseViewModel.SelectedEmployee = null;
             Dialogs.Handler = Dialogs.PrintAndAccept;
             lock (Dialogs.Shown) Dialogs.Shown.Clear();
             ApplicationMessages.SelectedLanguage = LanguageType.English;

@@ -21,23 +21,23 @@ namespace ScheduleUp.Tests
         public void EditMyProfileSavesTheUserAndItsCompanyRecord()
         {
             AppHarness.RegisterOwner();
-            AppHarness.OpenMenu(ApplicationMessages.MyAccountViewModel_Title);
-            AppHarness.Tap(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_Edit);
+            AppHarness.OpenMenu(MenuItemType.MyAccount);
+            AppHarness.TapCell(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_Edit);
             var edit = AppHarness.CurrentPage<EditAccountInfo>();
 
             AppHarness.Type(edit, ApplicationMessages.Screen_ClientPage_FirstNamePlaceholder, "");
             AppHarness.Type(edit, ApplicationMessages.Screen_ClientPage_LasttNamePlaceholder, "");
-            AppHarness.PressToolbar(edit);
+            AppHarness.Toolbar(edit, 0);
             Assert.Equal(ApplicationMessages.ClientBaseViewModel_MissingClientName, AppHarness.ShownDialogs().Last().Message);
             Assert.Same(edit, AppHarness.Current);
 
             AppHarness.Type(edit, ApplicationMessages.Screen_ClientPage_FirstNamePlaceholder, "Ioana");
             AppHarness.Type(edit, ApplicationMessages.Screen_ClientPage_TelephonePlaceholder, "0722-333");
-            AppHarness.PressToolbar(edit);
+            AppHarness.Toolbar(edit, 0);
             Assert.Equal(ApplicationMessages.ClientBaseViewModel_MissingTelephoneName, AppHarness.ShownDialogs().Last().Message);
 
             AppHarness.Type(edit, ApplicationMessages.Screen_ClientPage_TelephonePlaceholder, "+40722333444");
-            AppHarness.PressToolbar(edit);
+            AppHarness.Toolbar(edit, 0);
             AppHarness.CurrentPage<MyAccount>();
             var user = BaseViewModel.Connection.CurrentUser;
             Assert.Equal("Ioana", Field("Users", user.ID, "FirstName"));
@@ -51,8 +51,8 @@ namespace ScheduleUp.Tests
         public void SignOutShowsTheLoginPageNowAndAtTheNextStart()
         {
             AppHarness.RegisterOwner();
-            AppHarness.OpenMenu(ApplicationMessages.MyAccountViewModel_Title);
-            AppHarness.Tap(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_Sign_Out);
+            AppHarness.OpenMenu(MenuItemType.MyAccount);
+            AppHarness.TapCell(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_Sign_Out);
             AppHarness.CurrentPage<LoginPage>();
             Assert.Null(Firebase.Auth.FirebaseAuth.Instance.CurrentUser);
 
@@ -64,16 +64,16 @@ namespace ScheduleUp.Tests
         public void DeleteMyAccountAfterTwoConfirmations()
         {
             var email = AppHarness.RegisterOwner();
-            AppHarness.OpenMenu(ApplicationMessages.MyAccountViewModel_Title);
+            AppHarness.OpenMenu(MenuItemType.MyAccount);
             var account = AppHarness.CurrentPage<MyAccount>();
 
             AppHarness.Answer(d => d.Cancel);
-            AppHarness.Tap(account, ApplicationMessages.Screen_MyAccount_Delete_Account);
+            AppHarness.TapCell(account, ApplicationMessages.Screen_MyAccount_Delete_Account);
             Assert.Same(account, AppHarness.Current);
             Assert.NotNull(Firebase.Auth.FirebaseAuth.Instance.CurrentUser);
 
             AppHarness.Answer(d => d.Message == ApplicationMessages.Screen_MyAccount_Delete_Account_IrreversibleChanges ? d.Cancel : d.Accept);
-            AppHarness.Tap(account, ApplicationMessages.Screen_MyAccount_Delete_Account);
+            AppHarness.TapCell(account, ApplicationMessages.Screen_MyAccount_Delete_Account);
             var login = AppHarness.CurrentPage<LoginPage>();
             AppHarness.Type(login, ApplicationMessages.Screen_ClientPage_EmailPlaceholder, email);
             AppHarness.Type(login, ApplicationMessages.LoginPage_PasswordPlaceholder, "secret1");
@@ -89,28 +89,29 @@ namespace ScheduleUp.Tests
             {
                 AppHarness.RegisterOwner();
                 var english = ApplicationMessages.MyAccountViewModel_Title;
-                AppHarness.OpenMenu(english);
-                AppHarness.Tap(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_SelectLanguage);
+                AppHarness.OpenMenu(MenuItemType.MyAccount);
+                AppHarness.TapCell(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_SelectLanguage);
                 var select = AppHarness.CurrentPage<SelectLanguage>();
 
                 AppHarness.Answer(d => d.Cancel);
-                AppHarness.Tap(select, "German");
+                AppHarness.TapCell(select, "German");
                 Assert.Equal(LanguageType.English, ApplicationMessages.SelectedLanguage);
 
                 AppHarness.Answer(d => d.Accept);
-                AppHarness.Tap(select, "German");
+                AppHarness.TapCell(select, "German");
                 Assert.Equal(LanguageType.German, ApplicationMessages.SelectedLanguage);
                 var german = ApplicationMessages.MyAccountViewModel_Title;
                 Assert.NotEqual(english, german);
-                AppHarness.OpenMenu(german);
+                AppHarness.OpenMenu(MenuItemType.MyAccount);
                 Assert.Equal(german, AppHarness.CurrentPage<MyAccount>().Title);
                 Assert.Equal((int)LanguageType.German, Xamarin.Essentials.Preferences.Get("ApplicationLanguage", -1));
-                Assert.Equal(((int)LanguageType.German).ToString(), Field("Users", BaseViewModel.Connection.CurrentUser.ID, "DefaultLanguage"));
+                // The user's record is updated on the thread pool.
+                AppHarness.WaitFor(() => Field("Users", BaseViewModel.Connection.CurrentUser.ID, "DefaultLanguage") == ((int)LanguageType.German).ToString(), "the user's DefaultLanguage");
 
                 AppHarness.Start(keepSignIn: true);
-                AppHarness.OpenMenu(german);
-                AppHarness.Tap(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_SelectLanguage);
-                AppHarness.Tap(AppHarness.CurrentPage<SelectLanguage>(), "English");
+                AppHarness.OpenMenu(MenuItemType.MyAccount);
+                AppHarness.TapCell(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_SelectLanguage);
+                AppHarness.TapCell(AppHarness.CurrentPage<SelectLanguage>(), "English");
                 Assert.Equal(LanguageType.English, ApplicationMessages.SelectedLanguage);
                 Assert.Equal((int)LanguageType.English, Xamarin.Essentials.Preferences.Get("ApplicationLanguage", -1));
             }
@@ -124,7 +125,7 @@ namespace ScheduleUp.Tests
         public void ReadHelpAndWatchItsVideo()
         {
             AppHarness.RegisterOwner();
-            AppHarness.OpenMenu(ApplicationMessages.Help);
+            AppHarness.OpenMenu(MenuItemType.Help);
             var topics = AppHarness.Find<ListView>(AppHarness.CurrentPage<Help>());
             var account = ((IEnumerable<HelpCategory>)topics.ItemsSource).Single(c => c.Description == ApplicationMessages.Help_Account);
             AppHarness.TapRow(topics, account);
@@ -146,20 +147,20 @@ namespace ScheduleUp.Tests
         public void AboutOpensMailWebsiteRatingAndTheThirdPartyList()
         {
             AppHarness.RegisterOwner();
-            AppHarness.OpenMenu(ApplicationMessages.MenuItem_About);
+            AppHarness.OpenMenu(MenuItemType.About);
             var about = AppHarness.CurrentPage<About>();
-            Assert.Contains(AppHarness.Cells(about), c => AppHarness.Descendants(c.View).OfType<Label>().Any(l => l.Text == Xamarin.Essentials.AppInfo.VersionString));
+            Assert.NotNull(AppHarness.FindInTable<Label>(about, l => l.Text == Xamarin.Essentials.AppInfo.VersionString));
 
-            AppHarness.Tap(about, ApplicationMessages.Screen_About_Contact);
+            AppHarness.TapCell(about, ApplicationMessages.Screen_About_Contact);
             var mail = Xamarin.Essentials.Email.Composed.Last();
             Assert.Equal(new[] { BaseViewModel.ContactEmailAddress }, mail.To);
             Assert.Contains(BaseViewModel.Connection.CurrentUser.ID, mail.Subject);
-            AppHarness.Tap(about, ApplicationMessages.Screen_About_AccessWebsite);
+            AppHarness.TapCell(about, ApplicationMessages.Screen_About_AccessWebsite);
             Assert.Equal(BaseViewModel.WebsiteURL, Xamarin.Essentials.Browser.Opened.Last());
-            AppHarness.Tap(about, ApplicationMessages.Screen_About_Review);
+            AppHarness.TapCell(about, ApplicationMessages.Screen_About_Review);
             Assert.Equal("market://details?id=" + BaseViewModel.AppIdInStore, Screen.OpenedUris.Last().OriginalString);
 
-            AppHarness.Tap(about, ApplicationMessages.Screen_ThirdPartySoftware_Title);
+            AppHarness.TapCell(about, ApplicationMessages.Screen_ThirdPartySoftware_Title);
             var list = AppHarness.Find<CollectionView>(AppHarness.CurrentPage<ThirdPartySoftware>());
             var first = ((IEnumerable<string>)list.ItemsSource).First();
             var link = (Label)list.ItemTemplate.CreateContent();

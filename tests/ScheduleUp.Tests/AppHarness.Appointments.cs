@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Firebase.Firestore;
+using ScheduleUp.Droid.Extensions;
 using ScheduleUp.Models;
 using ScheduleUp.Services;
 using ScheduleUp.Views;
@@ -15,20 +16,6 @@ namespace ScheduleUp.Tests
     {
         /// <summary>The week page on screen (the parent of the day tab shown).</summary>
         public static AppointmentsPage WeekPage => (AppointmentsPage)Current.Parent;
-
-        /// <summary>Taps the floating add button of the page, then runs the main thread.</summary>
-        public static void PressFab(Page page)
-        {
-            (page is CustomTabsTabbedPage tabs ? tabs.FabClicked : ((FabContentPage)page).FabClicked)();
-            Run();
-        }
-
-        /// <summary>Presses the toolbar item showing this icon ("save", "delete"), then runs the main thread.</summary>
-        public static void PressToolbarIcon(Page page, string icon)
-        {
-            ((IMenuItemController)page.ToolbarItems.First(t => ((FileImageSource)t.IconImageSource).File.Contains(icon))).Activate();
-            Run();
-        }
 
         /// <summary>A client of the owner's company with this telephone, kept in the app's client store.</summary>
         public static Client AddClient(string first, string telephone)
@@ -43,14 +30,9 @@ namespace ScheduleUp.Tests
 
         /// <summary>The messages queued in the Firestore stand-in for this telephone number.</summary>
         public static List<TextMessage> QueuedMessages(string telephone) =>
-            ((QuerySnapshot)Android.Gms.Tasks.TasksClass.Await(FirebaseFirestore.Instance.Collection("Messages")
-                .WhereEqualTo("DestinationTelephoneNumber", telephone).Get())).Documents
-                .Select(d => ScheduleUp.Droid.Extensions.FirestoreConverters.toTextMessage(d)).ToList();
+            Documents("Messages", "DestinationTelephoneNumber", telephone).Select(d => d.toTextMessage()).ToList();
 
         /// <summary>The owner's appointments kept in Companies/{MainCompanyID}/Appointments.</summary>
-        public static List<Appointment> StoredAppointments() =>
-            ((QuerySnapshot)Android.Gms.Tasks.TasksClass.Await(FirebaseFirestore.Instance.Collection("Companies")
-                .Document(ScheduleUp.ViewModels.BaseViewModel.Connection.CurrentUser.MainCompanyID).Collection("Appointments").Get())).Documents
-                .Select(d => ScheduleUp.Droid.Extensions.FirestoreConverters.toAppointment(d)).ToList();
+        public static List<Appointment> StoredAppointments() => CompanyDocs("Appointments").Select(d => d.toAppointment()).ToList();
     }
 }

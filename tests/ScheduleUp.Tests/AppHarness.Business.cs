@@ -37,7 +37,8 @@ namespace ScheduleUp.Tests
         /// <summary>Taps the page's floating action button.</summary>
         public static void Fab(Page page)
         {
-            var fab = page is FabContentPage content ? content.FabClicked : ((FabTabbedPage)page).FabClicked;
+            var fab = page is FabContentPage content ? content.FabClicked
+                : page is CustomTabsTabbedPage tabs ? tabs.FabClicked : ((FabTabbedPage)page).FabClicked;
             fab();
             Run();
         }

@@ -19,9 +19,8 @@ namespace ScheduleUp.Tests
         }
 
         /// <summary>The documents of a collection of the current company (Contacts, Services, Appointments).</summary>
-        public static List<DocumentSnapshot> CompanyDocs(string collection) =>
-            ((QuerySnapshot)TasksClass.Await(FirebaseFirestore.Instance.Collection("Companies")
-                .Document(BaseViewModel.Connection.CurrentUser.MainCompanyID).Collection(collection).Get())).Documents.ToList();
+        public static IList<DocumentSnapshot> CompanyDocs(string collection) =>
+            Documents($"Companies/{BaseViewModel.Connection.CurrentUser.MainCompanyID}/{collection}");
 
         public static List<Client> StoredClients() => CompanyDocs("Contacts").Select(d => d.toClient()).ToList();
     }

@@ -14,21 +14,10 @@ namespace ScheduleUp.Tests
     public static partial class AppHarness
     {
 
-        private static List<ViewCell> Rows(Page page) => Find<TableView>(page).Root.SelectMany(s => s).OfType<ViewCell>().ToList();
-
-        /// <summary>Taps the table row that shows this text, then runs the main thread.</summary>
-        public static void TapRow(Page page, string text)
-        {
-            var cell = Rows(page).FirstOrDefault(c => c.View is Label l && l.Text == text || Descendants(c.View).OfType<Label>().Any(l => l.Text == text));
-            Assert(cell != null, $"no row showing '{text}' on {page.GetType().Name}");
-            ((ITableViewController)Find<TableView>(page)).Model.RowSelected(cell);
-            Run();
-        }
-
-        /// <summary>The text of the label that follows the label showing this caption in the page's table.</summary>
+                /// <summary>The text of the label that follows the label showing this caption in the page's table.</summary>
         public static string Beside(Page page, string caption)
         {
-            var labels = Rows(page).SelectMany(c => Descendants(c.View).OfType<Label>()).ToList();
+            var labels = Cells(page).SelectMany(c => Descendants(c.View).OfType<Label>()).ToList();
             int i = labels.FindIndex(l => l.Text == caption);
             Assert(i >= 0 && i + 1 < labels.Count, $"no '{caption}' on {page.GetType().Name}");
             return labels[i + 1].Text;
@@ -44,8 +33,8 @@ namespace ScheduleUp.Tests
         /// <summary>From the licence page: Get a new license, then the licence type; returns the calculator.</summary>
         public static LicenseCalculatorPage NewLicenceCalculator(string licenceType)
         {
-            TapRow(CurrentPage<ExtendLicensePage>(), ApplicationMessages.Screen_ExtendLicense_GetNewLicense);
-            TapRow(CurrentPage<LicenseTypePage>(), licenceType);
+            TapCell(CurrentPage<ExtendLicensePage>(), ApplicationMessages.Screen_ExtendLicense_GetNewLicense);
+            TapCell(CurrentPage<LicenseTypePage>(), licenceType);
             return CurrentPage<LicenseCalculatorPage>();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Firebase.Firestore;
 using ScheduleUp.Droid.Extensions;
@@ -12,24 +13,25 @@ namespace ScheduleUp.Tests
     public static partial class AppHarness
     {
 
-        /// <summary>The views in a TableView's cells (a TableView's cells are not its logical children).</summary>
+        /// <summary>The cells of the page's table, which are not among its logical descendants.</summary>
+        public static IEnumerable<ViewCell> Cells(Page page) => Find<TableView>(page).Root.SelectMany(section => section).OfType<ViewCell>();
+
+        /// <summary>The views in a TableView's cells.</summary>
         public static T FindInTable<T>(Page page, Func<T, bool> match = null) where T : Element =>
-            Find<TableView>(page).Root.SelectMany(section => section).OfType<ViewCell>()
-                .SelectMany(cell => new Element[] { cell.View }.Concat(Descendants(cell.View))).OfType<T>().First(e => match == null || match(e));
+            Cells(page).SelectMany(cell => new Element[] { cell.View }.Concat(Descendants(cell.View))).OfType<T>().First(e => match == null || match(e));
 
         /// <summary>Taps the table cell that shows this text, then runs the main thread.</summary>
         public static void TapCell(Page page, string text)
         {
-            var table = Find<TableView>(page);
-            ((ITableViewController)table).Model.RowSelected(table.Root.SelectMany(section => section).OfType<ViewCell>()
-                .First(cell => new Element[] { cell.View }.Concat(Descendants(cell.View)).OfType<Label>().Any(l => l.Text == text)));
+            var label = FindInTable<Label>(page, l => l.Text == text);
+            ((ITableViewController)Find<TableView>(page)).Model.RowSelected(Cells(page).First(cell => cell.View == label || Descendants(cell.View).Contains(label)));
             Run();
         }
 
-        /// <summary>Taps the page's toolbar item whose icon file starts with this name, then runs the main thread.</summary>
+        /// <summary>Taps the page's toolbar item whose icon file names this ("save", "baseline_delete"), then runs the main thread.</summary>
         public static void PressToolbarItem(Page page, string icon)
         {
-            ((IMenuItemController)page.ToolbarItems.First(t => ((FileImageSource)t.IconImageSource).File.StartsWith(icon))).Activate();
+            ((IMenuItemController)page.ToolbarItems.First(t => ((FileImageSource)t.IconImageSource).File.Contains(icon))).Activate();
             Run();
         }
 
@@ -54,14 +56,13 @@ namespace ScheduleUp.Tests
 
         /// <summary>The texts queued in Messages for the signed-in user, whatever their day.</summary>
         public static string[] QueuedTexts() =>
-            ((QuerySnapshot)Android.Gms.Tasks.TasksClass.Await(FirebaseFirestore.Instance.Collection("Messages")
-                .WhereEqualTo("UserID", BaseViewModel.Connection.CurrentUser.ID).Get())).Documents.Select(d => d.toTextMessage().MessageText).ToArray();
+            Documents("Messages", "UserID", BaseViewModel.Connection.CurrentUser.ID).Select(d => d.toTextMessage().MessageText).ToArray();
 
-        /// <summary>Waits (up to 20 s) for something another thread does, such as the SMS service's pass.</summary>
+        /// <summary>Waits for something another thread does, such as the SMS service's pass.</summary>
         public static void WaitFor(Func<bool> condition, string what)
         {
-            for (var until = DateTime.UtcNow.AddSeconds(20); !condition(); System.Threading.Thread.Sleep(50))
-                Assert(DateTime.UtcNow < until, "timed out waiting for " + what);
+            RunUntil(condition);
+            Assert(condition(), "timed out waiting for " + what);
         }
     }
 }

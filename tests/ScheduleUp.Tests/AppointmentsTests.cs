@@ -58,12 +58,12 @@ namespace ScheduleUp.Tests
             var week = H.WeekPage;
             ShowTab(week, 3);
 
-            H.PressFab(week);
+            H.Fab(week);
             var clients = H.CurrentPage<ClientsPage>();
             H.Tap(H.Find<SelectableItemsView>(clients), clients.ViewModel.Clients.Single(c => c.Id == client.Id));
             var services = H.CurrentPage<ServicesPage>();
             services.ViewModel.AvailableServices.Single().IsMultipleServiceSelected = true;
-            H.PressFab(services);
+            H.Fab(services);
 
             var detail = H.CurrentPage<AppointmentDetailPage>();
             var day = DateTime.Today.AddDays(3);
@@ -76,12 +76,12 @@ namespace ScheduleUp.Tests
 
             // The harmless mistake: a stop before the start is refused and nothing is stored.
             times[1].Time = new TimeSpan(9, 0, 0);
-            H.PressToolbarIcon(detail, "save");
+            H.PressToolbarItem(detail, "save");
             Assert.Equal(ApplicationMessages.Screen_AppointmentDetail_Invalid_Time_Selection, Dialogs.Last.Message);
             Assert.Same(detail, H.Current);
 
             times[1].Time = new TimeSpan(11, 0, 0);
-            H.PressToolbarIcon(detail, "save");
+            H.PressToolbarItem(detail, "save");
             Assert.Same(week, H.WeekPage);
             var stored = H.StoredAppointments().Single(a => a.ClientID == client.Id);
             Assert.Equal((day, new TimeSpan(10, 0, 0), new TimeSpan(11, 0, 0)), (stored.AppointmentDate, stored.StartTime, stored.StopTime));
@@ -158,7 +158,7 @@ namespace ScheduleUp.Tests
             var day = DateTime.Today.AddDays(4);
             H.Descendants(detail).OfType<DatePicker>().First().Date = day;
             H.Descendants(detail).OfType<Entry>().ElementAt(1).Text = "20";   // the amount still due
-            H.PressToolbarIcon(detail, "save");
+            H.PressToolbarItem(detail, "save");
             Assert.Same(week, H.WeekPage);
             var stored = H.StoredAppointments().Single(a => a.Id == booked.Id);
             Assert.Equal((day, "20"), (stored.AppointmentDate, stored.AmountPaid));
@@ -171,11 +171,11 @@ namespace ScheduleUp.Tests
             detail = H.CurrentPage<AppointmentDetailPage>();
             // The harmless mistake: the delete is not confirmed, so nothing goes.
             H.Answer(d => d.Cancel ?? d.Accept);
-            H.PressToolbarIcon(detail, "delete");
+            H.PressToolbarItem(detail, "delete");
             Assert.Single(H.StoredAppointments(), a => a.Id == booked.Id);
 
             H.Answer(d => d.Accept);
-            H.PressToolbarIcon(detail, "delete");
+            H.PressToolbarItem(detail, "delete");
             Assert.Same(week, H.WeekPage);
             Assert.DoesNotContain(H.StoredAppointments(), a => a.Id == booked.Id);
             var cancel = H.QueuedMessages(client.TelephoneNumber).Single();
@@ -194,7 +194,7 @@ namespace ScheduleUp.Tests
             H.TapView(H.Find<Label>(detail, l => l.Text == ApplicationMessages.Screen_AppointmentDetails_NoRepeatMessage));
             Assert.Equal(1, H.Find<Picker>(detail).SelectedIndex);   // weeks
             H.Descendants(detail).OfType<DatePicker>().Last().Date = DateTime.Today.AddDays(22);
-            H.PressToolbarIcon(detail, "save");
+            H.PressToolbarItem(detail, "save");
             var days = H.StoredAppointments().Single(a => a.Id == booked.Id).AppointmentsSnapshots.Select(s => (s.AppointmentDate - DateTime.Today).Days);
             Assert.Equal(new[] { 1, 8, 15, 22 }, days);
 
@@ -205,7 +205,7 @@ namespace ScheduleUp.Tests
                 H.Run();
                 H.Tap(H.Find<SelectableItemsView>(week.Children[0]), Tab(week, 0).Single(a => a.Id == booked.Id));
                 H.Answer(answer);
-                H.PressToolbarIcon(H.CurrentPage<AppointmentDetailPage>(), "delete");
+                H.PressToolbarItem(H.CurrentPage<AppointmentDetailPage>(), "delete");
             }
             Cancel(8, d => d.Cancel == ApplicationMessages.Screen_AppointmentDetails_DeleteFutureRecursiveAppointments_JustThisOne ? d.Cancel : d.Accept);
             Assert.Equal(new[] { 1, 15, 22 }, H.StoredAppointments().Single(a => a.Id == booked.Id).AppointmentsSnapshots.Select(s => (s.AppointmentDate - DateTime.Today).Days));

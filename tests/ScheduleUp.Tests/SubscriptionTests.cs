@@ -25,7 +25,7 @@ namespace ScheduleUp.Tests
             Assert.Equal(("Trial", "20", "1"), (AppHarness.Beside(page, Type), AppHarness.Beside(page, Employees), AppHarness.Beside(page, Companies)));
 
             // The store takes the order but the payment is still pending: the app records it and keeps the trial.
-            AppHarness.TapRow(page, ApplicationMessages.Screen_MyAccount_RenewLicense);
+            AppHarness.TapCell(page, ApplicationMessages.Screen_MyAccount_RenewLicense);
             var calculator = AppHarness.NewLicenceCalculator(Company);
             var purchase = new InAppBillingPurchase { Id = "GPA.later", ProductId = $"product_{calculator.ViewModel.TotalToPayInRON}", PurchaseToken = Guid.NewGuid().ToString(), State = PurchaseState.PaymentPending };
             CrossInAppBilling.Current.AddPurchaseForTest(purchase);
@@ -47,8 +47,8 @@ namespace ScheduleUp.Tests
         {
             AppHarness.RegisterOwner();
             AppHarness.OpenMenu(MenuItemType.Subscription);
-            AppHarness.TapRow(AppHarness.CurrentPage<MySubscription>(), ApplicationMessages.Screen_MyAccount_RenewLicense);
-            AppHarness.TapRow(AppHarness.CurrentPage<ExtendLicensePage>(), ApplicationMessages.Screen_ExtendLicense_ExtendLicense);
+            AppHarness.TapCell(AppHarness.CurrentPage<MySubscription>(), ApplicationMessages.Screen_MyAccount_RenewLicense);
+            AppHarness.TapCell(AppHarness.CurrentPage<ExtendLicensePage>(), ApplicationMessages.Screen_ExtendLicense_ExtendLicense);
             Assert.Equal(ApplicationMessages.Screen_LicenseCalculator_Cannot_Extend_Trial_License, AppHarness.ShownDialogs().Last().Message);
             AppHarness.CurrentPage<ExtendLicensePage>();
 
@@ -80,8 +80,8 @@ namespace ScheduleUp.Tests
             AppHarness.OpenMenu(MenuItemType.Subscription);
             var page = AppHarness.CurrentPage<MySubscription>();
             Assert.Equal(("Basic", "1", "1"), (AppHarness.Beside(page, Type), AppHarness.Beside(page, Employees), AppHarness.Beside(page, Companies)));
-            AppHarness.TapRow(page, ApplicationMessages.Screen_MyAccount_RenewLicense);
-            AppHarness.TapRow(AppHarness.CurrentPage<ExtendLicensePage>(), ApplicationMessages.Screen_ExtendLicense_ExtendLicense);
+            AppHarness.TapCell(page, ApplicationMessages.Screen_MyAccount_RenewLicense);
+            AppHarness.TapCell(AppHarness.CurrentPage<ExtendLicensePage>(), ApplicationMessages.Screen_ExtendLicense_ExtendLicense);
             Assert.Equal(ApplicationMessages.Screen_LicenseCalculator_Cannot_Extend_Basic_License, AppHarness.ShownDialogs().Last().Message);
             AppHarness.CurrentPage<ExtendLicensePage>();
         }

@@ -215,7 +215,7 @@ namespace Android.App
     public class Application : ContextWrapper
     {
         private static readonly Application _context = new Application();
-        public static new Context Context => _context;
+        public static Context Context => _context;
         public override Context ApplicationContext => _context;
 
         /// <summary>Posts work to the main thread: to the caller's SynchronizationContext when it has one,

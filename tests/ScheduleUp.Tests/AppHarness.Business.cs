@@ -23,7 +23,7 @@ namespace ScheduleUp.Tests
         /// <summary>The page on top of the menu's navigation (a tabbed page itself, not its tab).</summary>
         public static T TopPage<T>() where T : Page
         {
-            var navigation = ((MasterDetailPage)Application.Current.MainPage).Detail.Navigation;
+            var navigation = ((FlyoutPage)Application.Current.MainPage).Detail.Navigation;
             return (T)(navigation.ModalStack.LastOrDefault() ?? navigation.NavigationStack.Last());
         }
 

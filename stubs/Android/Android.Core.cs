@@ -117,8 +117,6 @@ namespace Android.Content
             return new ComponentName(intent.Component.FullName);
         }
 
-        public virtual ComponentName StartForegroundService(Intent intent) => StartService(intent);
-
         public virtual bool StopService(Intent intent)
         {
             Android.App.Service service;
@@ -254,7 +252,6 @@ namespace Android.App
             var (resultCode, data) = provider(intent);
             Application.PostToMainThread(() => OnActivityResult(requestCode, resultCode, data));
         }
-        public void SetResultFor(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
         public virtual void Finish() { }
 
         /// <summary>The window's content frame (id Android.Resource.Id.Content).</summary>

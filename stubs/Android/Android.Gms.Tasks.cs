@@ -36,18 +36,6 @@ namespace Android.Gms.Tasks
         public static Task FromResult(Java.Lang.Object result) { var t = new Task(); t.SetResult(result); return t; }
         public static Task FromException(System.Exception e) { var t = new Task(); t.SetException(e); return t; }
 
-        /// <summary>Runs work on the thread pool; its value or its exception completes the task.</summary>
-        public static Task Run(Func<Java.Lang.Object> work)
-        {
-            var t = new Task();
-            System.Threading.Tasks.Task.Run(() =>
-            {
-                try { t.SetResult(work()); }
-                catch (System.Exception e) { t.SetException(e); }
-            });
-            return t;
-        }
-
         public void SetResult(Java.Lang.Object result) => Complete(result, null);
         public void SetException(System.Exception e) =>
             Complete(null, e as Java.Lang.Exception ?? new Java.Lang.Exception(e.Message, e));
@@ -78,17 +66,6 @@ namespace Android.Gms.Tasks
         public Task AddOnCompleteListener(IOnCompleteListener listener) => Then(() => listener.OnComplete(this));
         public Task AddOnSuccessListener(IOnSuccessListener listener) => Then(() => { if (IsSuccessful) listener.OnSuccess(_result); });
         public Task AddOnFailureListener(IOnFailureListener listener) => Then(() => { if (!IsSuccessful) listener.OnFailure(_exception); });
-        public Task AddOnCanceledListener(IOnCanceledListener listener) => this;
-        public Task ContinueWith(IContinuation continuation)
-        {
-            var next = new Task();
-            Then(() =>
-            {
-                try { next.SetResult(continuation.Then(this)); }
-                catch (System.Exception e) { next.SetException(e); }
-            });
-            return next;
-        }
 
         internal bool Wait(TimeSpan timeout)
         {

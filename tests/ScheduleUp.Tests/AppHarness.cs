@@ -16,6 +16,13 @@ namespace ScheduleUp.Tests
     {
         private static int _counter;
 
+        static AppHarness()
+        {
+            // Each SMS service a test starts sleeps on a pool thread for minutes, as on the phone; with
+            // several in one process the pool would otherwise be slow to run the app's own work.
+            System.Threading.ThreadPool.SetMinThreads(64, 64);
+        }
+
         /// <summary>A fresh e-mail address, so tests sharing the process's stand-ins never collide.</summary>
         public static string NewEmail(string name) => $"{name}{++_counter}x{Guid.NewGuid().ToString("N").Substring(0, 8)}@example.com";
 

@@ -105,7 +105,7 @@ namespace ScheduleUp.Tests
                 AppHarness.OpenMenu(MenuItemType.MyAccount);
                 Assert.Equal(german, AppHarness.CurrentPage<MyAccount>().Title);
                 Assert.Equal((int)LanguageType.German, Xamarin.Essentials.Preferences.Get("ApplicationLanguage", -1));
-                // The user's record is updated on the thread pool.
+                // The account keeps the choice: it is saved before the app reloads its pages.
                 AppHarness.WaitFor(() => Field("Users", BaseViewModel.Connection.CurrentUser.ID, "DefaultLanguage") == ((int)LanguageType.German).ToString(), "the user's DefaultLanguage");
 
                 AppHarness.Start(keepSignIn: true);

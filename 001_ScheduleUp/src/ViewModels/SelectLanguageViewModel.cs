@@ -12,10 +12,10 @@ namespace ScheduleUp.ViewModels
             Title = ApplicationMessages.MyAccount_SelectLanguage;
         }
         /// <summary>
-        /// async void: the caller cannot await the save, and exceptions from it are not caught
-        /// here.
+        /// Exceptions from the save are not caught here. The caller awaits it, so the reload that
+        /// follows reads the saved account.
         /// </summary>
-        public async void SaveChanges()
+        public async System.Threading.Tasks.Task SaveChanges()
         {
             await UserStore.UpdateUserProfileInfo(Connection.CurrentUser);
         }

@@ -80,7 +80,7 @@ namespace ScheduleUp.Views
             // Reads the current language after the switch, so the account gets the new choice, or
             // the previous one if no case matched.
             BaseViewModel.Connection.CurrentUser.DefaultLanguage = (int)ApplicationMessages.SelectedLanguage;
-            ViewModel.SaveChanges();
+            await ViewModel.SaveChanges();
 
             // The modal stack is cleared before MainPage is replaced, so no page from the old
             // language stays on screen.

@@ -80,6 +80,7 @@ namespace ScheduleUp.Tests
             AppHarness.Press(login, ApplicationMessages.LoginPage_LogIn);
             AppHarness.CurrentPage<LoginPage>();
             Assert.StartsWith(ApplicationMessages.Authentication_NoSuchUser(""), AppHarness.ShownDialogs().Last().Message);
+            Assert.Single(AppHarness.Documents("UsersToDelete", "Email", email));
         }
 
         [Fact]

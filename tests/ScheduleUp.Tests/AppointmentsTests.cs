@@ -129,7 +129,7 @@ namespace ScheduleUp.Tests
             first = first.AddDays(-(int)first.DayOfWeek);
             var shown = schedule.DataSource.Cast<Appointment>().ToList();
             Assert.Equal(MonthName(DateTime.Today) + " " + DateTime.Today.Year, month.ViewModel.MonthAndYear);
-            Assert.Contains(shown, a => a.ServiceDescription == ApplicationMessages.TestAppointmentMessage);
+            Assert.Contains(shown, a => a.ServiceDescription == ApplicationMessages.TestAppointmentMessage && a.From == DateTime.Today.Add(a.StartTime));
             Assert.DoesNotContain(shown, a => a.Id == later.Id);
             Assert.Equal(weekly.AppointmentsSnapshots.Select(s => s.AppointmentDate).Where(d => d >= first.AddDays(-1) && d <= first.AddDays(42)),
                          shown.Where(a => a.Id == weekly.Id).Select(a => a.AppointmentDate).OrderBy(d => d));

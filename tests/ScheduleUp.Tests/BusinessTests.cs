@@ -20,6 +20,9 @@ namespace ScheduleUp.Tests
         public void TheOwnerEditsTheCompany()
         {
             AppHarness.RegisterOwner();
+            // A second start builds a second MainPage; a view model's message is still shown once.
+            AppHarness.Start(keepSignIn: true);
+            AppHarness.ShownMainPage();
             var page = AppHarness.OpenMenu(MenuItemType.BusinessDescription);
             var card = AppHarness.Find<PanCardView.CarouselView>(page).CurrentView;
             var name = AppHarness.Find<Entry>(card, e => e.Placeholder == ApplicationMessages.Screen_ClientPage_CompanyPlaceholder);
@@ -34,6 +37,11 @@ namespace ScheduleUp.Tests
             var company = StoredCompany(BaseViewModel.Connection.CurrentUser.MainCompanyID);
             Assert.Equal("Salon Ana", company.CompanyData.FirstName);
             Assert.Equal("0721000111", company.CompanyData.TelephoneNumber);
+
+            // With no main company the view model refuses the save, in one dialog.
+            AppHarness.Find<Switch>(AppHarness.Find<PanCardView.CarouselView>(page).CurrentView).IsToggled = false;
+            AppHarness.Toolbar(page, 0);
+            Assert.Single(AppHarness.ShownDialogs(), d => d.Message == ApplicationMessages.Screen_Businesses_Missing_Main_Company);
         }
 
         [Fact]

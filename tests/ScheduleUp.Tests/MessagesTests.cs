@@ -126,21 +126,22 @@ namespace ScheduleUp.Tests
             AppHarness.RegisterOwner();
             var myAccount = AppHarness.OpenMenu(MenuItemType.MyAccount);
             AppHarness.TapCell(myAccount, ApplicationMessages.Screen_MyAccount_ViewSMSMessagesFormat);
-            AppHarness.TapCell(AppHarness.Current, ApplicationMessages.Screen_MyAccount_SMSConfirmationEdit);
+            AppHarness.TapCell(AppHarness.Current, ApplicationMessages.Screen_MyAccount_SMSReminderEdit);
             var edit = AppHarness.CurrentPage<SmsFormatEdit>();
             AppHarness.FindInTable<Editor>(edit).Text = "Hello from ";
             AppHarness.TapCell(edit, ApplicationMessages.Screen_Appointment_Appointment_Message_CompanyName);
             AppHarness.PressToolbarItem(edit, "baseline_save");
 
             var overview = AppHarness.CurrentPage<SmsFormat>();
-            Assert.Equal("Hello from " + ApplicationMessages.Screen_Appointment_Appointment_Message_CompanyName, ((SmsFormatViewModel)overview.BindingContext).ConfirmationMessage);
-            Assert.Equal("Hello from {3}", Stored().MessageForAppointmentConfirmation);
+            Assert.Equal("Hello from " + ApplicationMessages.Screen_Appointment_Appointment_Message_CompanyName, ((SmsFormatViewModel)overview.BindingContext).ReminderMessage);
+            Assert.Equal("Hello from {3}", Stored().MessageForAppointmentReminder);
+            // The appointment's reminder carries the edited template, its confirmation the default one.
             Assert.Contains("Hello from " + Company, QueueAppointmentTexts());
 
-            AppHarness.TapCell(overview, ApplicationMessages.Screen_MyAccount_SMSConfirmationEdit);
+            AppHarness.TapCell(overview, ApplicationMessages.Screen_MyAccount_SMSReminderEdit);
             AppHarness.PressToolbarItem(AppHarness.CurrentPage<SmsFormatEdit>(), "baseline_delete");
             AppHarness.CurrentPage<SmsFormat>();
-            Assert.Equal(ApplicationMessages.Screen_Appointment_Appointment_Message, Stored().MessageForAppointmentConfirmation);
+            Assert.Equal(ApplicationMessages.Screen_Appointment_Appointment_Message, Stored().MessageForAppointmentReminder);
         }
 
         static ScheduleUp.Models.Authentication.AuthenticatedUser Stored() => ScheduleUp.Droid.Extensions.FirestoreConverters.toAuthenticatedUser((Firebase.Firestore.DocumentSnapshot)

@@ -19,12 +19,9 @@ namespace ScheduleUp.Views
 
         public MainPage(MenuItemType TargetPage)
         {
-            // The handler is static, so it is removed before being added again; otherwise each
-            // MainPage built would show the same error dialog once more.
-            if (ViewModels.BaseViewModel.MessageProcessorEventHandler != null)
-                ViewModels.BaseViewModel.MessageProcessorEventHandler -= HandleError;
-
-            ViewModels.BaseViewModel.MessageProcessorEventHandler += HandleError;
+            // The handler is static, so each MainPage built replaces the one before; otherwise
+            // every earlier MainPage would show the same error dialog once more.
+            ViewModels.BaseViewModel.MessageProcessorEventHandler = HandleError;
 
             InitializeComponent();
 

@@ -159,8 +159,10 @@ namespace ScheduleUp.Droid.Authentication
                 // Logged as a tracked error with no exception so the deletion request appears in
                 // crash reports.
                 Crashes.TrackError(null, ErrorUtils.createCustomMessage("CustomErrorMessage", "User requested account deletion for email " + user.Email));
-                // Deletes only the Firebase auth account; stored user records are left alone.
+                // Deletes the Firebase auth account, then records the deletion request for the
+                // stored user records.
                 await FirebaseAuth.Instance.CurrentUser.DeleteAsync();
+                await new AuthenticationManager().markUserForDeletion(user);
                 OnAccountRemoved.Invoke(null);
             }
             catch (FirebaseAuthRecentLoginRequiredException)

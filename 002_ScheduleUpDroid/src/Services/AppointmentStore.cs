@@ -65,8 +65,6 @@ namespace ScheduleUp.Droid.Services
                     dt = dt.AddDays(1);
                 }
 
-                // SMSMessage is reused for the reminder below when it is set here, so a confirmed
-                // appointment's reminder repeats the confirmation text.
                 SMSMessage = await GetAppointmentMessage(item, MessageType.Confirmation);
                 TextMessage msg = new TextMessage
                 {
@@ -118,10 +116,7 @@ namespace ScheduleUp.Droid.Services
             {
                 //Appointment occures tomorow or later 
                 //Schedule up a reminder for the day before
-                if (SMSMessage == string.Empty)
-                {
-                    SMSMessage = await GetAppointmentMessage(item, MessageType.Reminder);
-                }
+                SMSMessage = await GetAppointmentMessage(item, MessageType.Reminder);
 
                 // The reminder is dated one day before the appointment date, e.g. an appointment
                 // on the 10th gives a reminder on the 9th.

@@ -355,7 +355,7 @@ namespace ScheduleUp.Droid.Services
 
                         Appointment appointment = new Appointment
                         {
-                            AppointmentDate = currentDate.AddMinutes(-10),
+                            AppointmentDate = currentDate.Date,
                             UserAssociatedWithEmployeeID = employee.UserBindedToThisEmployee,
                             EmployeeID = employee.Id,
                             StartTime = new TimeSpan(currentDate.Hour, 0, 0),

@@ -3,6 +3,7 @@
 // update profile, delete, sign out, with Firebase's refusals (badly formed e-mail, password under 6 characters,
 // e-mail already used, unknown user, wrong password, deletion long after signing in). Google and Facebook
 // credentials sign in the account of their provider's user (an account per provider user, the same uid each time).
+// A dynamic link resolves to the deep link it carries when the app is opened with it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -256,7 +257,12 @@ namespace Firebase.DynamicLinks
     public class FirebaseDynamicLinks : Java.Lang.Object
     {
         public static FirebaseDynamicLinks Instance { get; } = new FirebaseDynamicLinks();
-        /// <summary>No dynamic link is pending: the task's result is null.</summary>
-        public Android.Gms.Tasks.Task GetDynamicLink(Android.Content.Intent intent) => Android.Gms.Tasks.Task.FromResult(null);
+        /// <summary>The deep link of the dynamic link the app was opened with: its "link" parameter. An intent
+        /// without a link (or no intent) has none pending: the task's result is null.</summary>
+        public Android.Gms.Tasks.Task GetDynamicLink(Android.Content.Intent intent)
+        {
+            var link = intent?.Data?.GetQueryParameter("link");
+            return Android.Gms.Tasks.Task.FromResult(link == null ? null : new PendingDynamicLinkData(Android.Net.Uri.Parse(link)));
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System.Linq;
 using ScheduleUp.Models;
-using ScheduleUp.Models.Licensing;
 using ScheduleUp.ViewModels;
 using ScheduleUp.Views;
 using ScheduleUp.Views.BaseViews;
@@ -57,15 +56,6 @@ namespace ScheduleUp.Tests
             Run();
         }
 
-        /// <summary>The signed-in user's licence as a paid Corporate licence with these limits would set it.</summary>
-        public static void GiveLicence(int companies, int employees)
-        {
-            var licence = BaseViewModel.Connection.CurrentUser.Licensing;
-            licence.DatabaseLicenseType = LicenseType.Corporate;
-            licence.NumberOfCompanies = companies;
-            licence.NumberOfEmployees = employees;
-        }
-
         /// <summary>The owner invites an employee from the Employee page; returns the shared invite code.</summary>
         public static string InviteEmployee()
         {
@@ -74,24 +64,19 @@ namespace ScheduleUp.Tests
             return Share.Requests.Last().Text.Split(' ').Last(w => w.Length == 20);
         }
 
-        /// <summary>The signed-in user joins a company with an invite code through Business, then NewBusinessPage.</summary>
-        public static void JoinWithCode(string code)
-        {
-            Fab(OpenMenu(MenuItemType.BusinessDescription));
-            var page = CurrentPage<NewBusinessPage>();
-            Type(page, ApplicationMessages.Screen_ClientPage_InvitePlaceholder, code);
-            Run();
-            Toolbar(page, 0);
-        }
+        /// <summary>The link of the last invite shared, which opens the app with the invite.</summary>
+        public static string InviteLink() => Share.Requests.Last().Text.Split(' ').First(w => w.StartsWith(BaseViewModel.DynamicLink));
 
-        /// <summary>An owner (a trial: 20 employees) who invited a second user, who joined; the owner is signed in again.</summary>
+        /// <summary>
+        /// An owner (a trial: 20 employees) who invited a second user, who opened the app with the invite link,
+        /// signed up and joined; the owner is signed in again.
+        /// </summary>
         public static (string owner, string employee) OwnerWithEmployee()
         {
             var owner = RegisterOwner();
-            var code = InviteEmployee();
-            var employee = RegisterOwner("employee");
-            GiveLicence(2, 1);
-            JoinWithCode(code);
+            InviteEmployee();
+            var employee = RegisterOwner("employee", link: InviteLink());
+            Toolbar(CurrentPage<NewBusinessPage>(), 0);
             Start();
             SignIn(owner, "secret1");
             ShownMainPage();

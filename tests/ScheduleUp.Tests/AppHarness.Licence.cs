@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.Gms.Tasks;
 using Firebase.Firestore;
+using Plugin.InAppBilling;
 using ScheduleUp.Droid.Extensions;
 using ScheduleUp.Models;
 using ScheduleUp.ViewModels;
@@ -43,14 +44,19 @@ namespace ScheduleUp.Tests
             ((QuerySnapshot)TasksClass.Await(FirebaseFirestore.Instance.Collection("Users").Document(BaseViewModel.Connection.CurrentUser.ID)
                 .Collection("PurchaseInfo").Get())).Documents.Select(d => d.toLicensePurchaseInfo()).ToList();
 
-        /// <summary>Sets the signed-in user's licence expiry in the server's data to yesterday, as time would, then starts the app again.</summary>
-        public static void EndLicenceAndRestart()
+        /// <summary>
+        /// Buys a new licence of this type, as the calculator first offers it, through My subscription; the
+        /// store answers paid through its test call. Ends on My subscription.
+        /// </summary>
+        public static void BuyLicence(string licenceType)
         {
-            var user = FirebaseFirestore.Instance.Collection("Users").Document(BaseViewModel.Connection.CurrentUser.ID);
-            var licensing = (Java.Lang.Object)((DocumentSnapshot)TasksClass.Await(user.Get())).Data["Licensing"];
-            ((IDictionary<string, Java.Lang.Object>)licensing)["ExpiryDate"] = DateTime.Now.AddDays(-1);
-            TasksClass.Await(FirebaseFirestore.Instance.Batch().Update(user, new Dictionary<string, Java.Lang.Object> { { "Licensing", licensing } }).Commit());
-            Start(keepSignIn: true);
+            OpenMenu(MenuItemType.Subscription);
+            TapCell(CurrentPage<MySubscription>(), ApplicationMessages.Screen_MyAccount_RenewLicense);
+            var calculator = NewLicenceCalculator(licenceType);
+            CrossInAppBilling.Current.AddPurchaseForTest(new InAppBillingPurchase { Id = "GPA." + Guid.NewGuid().ToString("N"), ProductId = $"product_{calculator.ViewModel.TotalToPayInRON}",
+                PurchaseToken = Guid.NewGuid().ToString(), State = PurchaseState.Purchased });
+            Press(calculator, ApplicationMessages.Screen_LicenseCalculator_GetLicense);
+            CurrentPage<MySubscription>();
         }
     }
 }

@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Firebase.Firestore;
 using ScheduleUp.Droid;
+using ScheduleUp.Droid.Extensions;
 using ScheduleUp.Models;
+using ScheduleUp.Models.Authentication;
+using ScheduleUp.Models.Licensing;
+using ScheduleUp.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -26,8 +31,11 @@ namespace ScheduleUp.Tests
         /// <summary>A fresh e-mail address, so tests sharing the process's stand-ins never collide.</summary>
         public static string NewEmail(string name) => $"{name}{++_counter}x{Guid.NewGuid().ToString("N").Substring(0, 8)}@example.com";
 
-        /// <summary>Starts the app; without keepSignIn the saved sign-in of an earlier run is forgotten first.</summary>
-        public static MainActivity Start(bool keepSignIn = false)
+        /// <summary>
+        /// Starts the app as the host does, opened with the link if one is given; without keepSignIn the saved
+        /// sign-in of an earlier run is forgotten first.
+        /// </summary>
+        public static MainActivity Start(bool keepSignIn = false, string link = null)
         {
             if (!keepSignIn && Application.Current != null)
             {
@@ -41,21 +49,29 @@ namespace ScheduleUp.Tests
             Dialogs.Handler = Dialogs.PrintAndAccept;
             lock (Dialogs.Shown) Dialogs.Shown.Clear();
             ApplicationMessages.SelectedLanguage = LanguageType.English;
-            var activity = new MainActivity();
-            activity.PerformCreate(null);
+            var activity = ScheduleUp.AndroidHost.Program.Launch(link);
             // SilentLoginPage hands the sign-in to the thread pool, which may take longer than a quiet main thread.
             RunUntil(() => !(Current is ScheduleUp.Views.SilentLoginPage));
             return activity;
         }
 
         /// <summary>
-        /// Signs up a new owner through LoginPage and RegisterPage; the app then makes the owner's first
-        /// company and shows the menu, which is waited for. Returns the e-mail address.
+        /// Signs up a new owner through LoginPage and RegisterPage, in the app opened with the link if one is
+        /// given; the app then makes the owner's first company and shows the menu, which is waited for.
+        /// With earlierTrialDaysLeft, an earlier account of this e-mail had a trial with that many days left
+        /// (its Trials record, as UserStore writes it; -1 for a trial that has ended). Returns the e-mail address.
         /// </summary>
-        public static string RegisterOwner(string name = "owner", string password = "secret1")
+        public static string RegisterOwner(string name = "owner", string password = "secret1", string link = null, int? earlierTrialDaysLeft = null)
         {
             var email = NewEmail(name);
-            Start();
+            if (earlierTrialDaysLeft != null)
+            {
+                var earlier = new AuthenticatedUser { HashCode = StringUtils.GetSha256Hash(email), Licensing = new LicensingInfo { ExpiryDate = DateTime.Today.AddDays(earlierTrialDaysLeft.Value) } };
+                var batch = FirebaseFirestore.Instance.Batch();
+                batch.Set(FirebaseFirestore.Instance.Collection("Trials").Document(), earlier.toFirestoreUserHashCode());
+                Android.Gms.Tasks.TasksClass.Await(batch.Commit());
+            }
+            Start(link: link);
             Press(Current, ApplicationMessages.LoginPage_NoAccount);
             SignUp(CurrentPage<ScheduleUp.Views.RegisterPage>(), email, password, password);
             ShownMainPage();

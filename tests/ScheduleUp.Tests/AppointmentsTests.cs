@@ -228,7 +228,8 @@ namespace ScheduleUp.Tests
         [Fact]
         public void ABookingIsRefusedOnAHolidayTooFarBackOrOverTheBasicCapAndWarnedOfOverlapsAndPastDays()
         {
-            H.RegisterOwner();
+            // The owner's e-mail had a trial that has ended, so the owner is on Basic, which caps the appointments of a day.
+            H.RegisterOwner(earlierTrialDaysLeft: -1);
             var today = DateTime.Today;
             Book(today.AddDays(3), 0, null, a => { a.IsHoliday = true; a.HolidayEndDate = today.AddDays(6); });
             Book(today.AddDays(10), 10);   // 10:00 - 10:30
@@ -244,8 +245,6 @@ namespace ScheduleUp.Tests
             Assert.Contains((error, ApplicationMessages.Screen_AppointmentDetail_LimitDateExceeded), Check(today.AddDays(-40), 9, 0, 10, 0));
             Assert.Contains((error, ApplicationMessages.Screen_AppointmentDetail_Invalid_Time_Selection), Check(today.AddDays(7), 11, 0, 10, 0));
 
-            // When the trial has ended the owner is on Basic, which caps the appointments of a day.
-            BaseViewModel.Connection.CurrentUser.Licensing.ExpiryDate = DateTime.Now.AddDays(-1);
             Book(today.AddDays(10), 14);
             Assert.Empty(Check(today.AddDays(11), 9, 0, 10, 0));
             Assert.Equal(new[] { (error, ApplicationMessages.Screen_AppointmentDetail_ExeddedTheNumberOfAppointmentsForToday) }, Check(today.AddDays(10), 16, 0, 17, 0));

@@ -53,8 +53,9 @@ namespace ScheduleUp.Tests
             AppHarness.Fab(AppHarness.OpenMenu(MenuItemType.BusinessDescription));
             Assert.Equal(ApplicationMessages.Screen_Services_CompanyLicenseExceeded, AppHarness.ShownDialogs().Last().Message);
 
-            AppHarness.GiveLicence(2, 1);
-            AppHarness.Fab(AppHarness.Current);
+            // A Corporate licence, bought through My subscription, is for two companies.
+            AppHarness.BuyLicence(ApplicationMessages.Screen_MyAccount_ExtendLicenseLicenseCorporationType);
+            AppHarness.Fab(AppHarness.OpenMenu(MenuItemType.BusinessDescription));
             var page = AppHarness.CurrentPage<NewBusinessPage>();
             AppHarness.Type(page, ApplicationMessages.Screen_ClientPage_CompanyPlaceholder, "Second shop");
             AppHarness.Find<Editor>(page).Text = "0721000222";
@@ -79,18 +80,19 @@ namespace ScheduleUp.Tests
         public void TheOwnerInvitesAnEmployeeWithinTheLicence()
         {
             AppHarness.RegisterOwner();
-            AppHarness.GiveLicence(1, 1);
-            AppHarness.Fab(AppHarness.OpenMenu(MenuItemType.Employee));
-            Assert.Equal(ApplicationMessages.Screen_Services_EmployeeLicenseExceeded, AppHarness.ShownDialogs().Last().Message);
-
-            AppHarness.GiveLicence(1, 2);
             var shared = Share.Requests.Count;
             var code = AppHarness.InviteEmployee();
             Assert.Equal(shared + 1, Share.Requests.Count);
-            Assert.Contains("inviteId=" + code, Share.Requests.Last().Text);
+            Assert.Contains("inviteId=" + code, AppHarness.InviteLink());
             var invite = DependencyService.Get<ICompanyStore>().GetInvite(code).Result;
             Assert.Equal(BaseViewModel.Connection.CurrentUser.MainCompanyID, invite.CompanyId);
             Assert.InRange(invite.InviteExpiryDate, DateTime.Now.AddHours(47.9), DateTime.Now.AddHours(48));
+
+            // A licence for a single user leaves no room for an employee.
+            AppHarness.BuyLicence(ApplicationMessages.Screen_MyAccount_ExtendLicenseLicenseUserType);
+            AppHarness.Fab(AppHarness.OpenMenu(MenuItemType.Employee));
+            Assert.Equal(ApplicationMessages.Screen_Services_EmployeeLicenseExceeded, AppHarness.ShownDialogs().Last().Message);
+            Assert.Equal(shared + 1, Share.Requests.Count);
         }
 
         [Fact]
@@ -105,13 +107,19 @@ namespace ScheduleUp.Tests
             batch.Commit();
             var code = AppHarness.InviteEmployee();
 
-            var employee = AppHarness.RegisterOwner("employee");
-            AppHarness.GiveLicence(2, 1);
-            AppHarness.JoinWithCode("abcdefghij0123456789");
+            // A new user opens the app with the invite link and signs up: a trial, whose one company is their own,
+            // yet the link leads to joining, with the code filled in.
+            var employee = AppHarness.RegisterOwner("employee", link: AppHarness.InviteLink());
             var page = AppHarness.CurrentPage<NewBusinessPage>();
+            Assert.Equal(code, page.ViewModel.NewBusiness.CompanyData.InviteCode);
+            int Refusals() => AppHarness.ShownDialogs().Count(d => d.Message == ApplicationMessages.Screen_NewBusinesses_InvalidInvitationCode);
+            AppHarness.Type(page, ApplicationMessages.Screen_ClientPage_InvitePlaceholder, "abcdefghij0123456789");
+            AppHarness.Run();
             AppHarness.Type(page, ApplicationMessages.Screen_ClientPage_InvitePlaceholder, expired);
             AppHarness.Run();
-            Assert.Equal(2, AppHarness.ShownDialogs().Count(d => d.Message == ApplicationMessages.Screen_NewBusinesses_InvalidInvitationCode));
+            Assert.Equal(2, Refusals());
+            AppHarness.Toolbar(page, 0);
+            Assert.Equal(3, Refusals());
             AppHarness.Type(page, ApplicationMessages.Screen_ClientPage_InvitePlaceholder, code);
             AppHarness.Run();
             AppHarness.Toolbar(page, 0);
@@ -192,7 +200,7 @@ namespace ScheduleUp.Tests
         public void OverTheEmployeeLicenceOthersAreBlockedAndNoneCanBeUnblockedOrInvited()
         {
             var (_, email) = AppHarness.OwnerWithEmployee();
-            AppHarness.GiveLicence(1, 1);
+            AppHarness.BuyLicence(ApplicationMessages.Screen_MyAccount_ExtendLicenseLicenseUserType);
             var page = (EmployeePage)AppHarness.OpenMenu(MenuItemType.Employee);
             var employee = Employee(page, email);
             Assert.True(Stored(employee).BlockEmployeeAccess);
@@ -203,7 +211,8 @@ namespace ScheduleUp.Tests
             AppHarness.Fab(page);
             Assert.Equal(ApplicationMessages.Screen_Services_EmployeeLicenseExceeded, AppHarness.ShownDialogs().Last().Message);
 
-            AppHarness.GiveLicence(1, 2);
+            // A Company licence is for two users.
+            AppHarness.BuyLicence(ApplicationMessages.Screen_MyAccount_ExtendLicenseLicenseCompanyType);
             Assert.True(page.ViewModel.CanUnBlockEmployees());
         }
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Android.App;
-using Android.Content;
 using Plugin.Messaging;
 using ScheduleUp.Droid;
 using ScheduleUp.Models;
@@ -102,8 +101,9 @@ namespace ScheduleUp.Tests
             var now = DateTime.Now.TimeOfDay;
             var inAWindow = new[] { 9, 14, 19 }.Any(hour => now >= TimeSpan.FromHours(hour) && now < TimeSpan.FromHours(hour + 1.5));
 
-            Android.App.Application.Context.SendBroadcast(new Intent(Intent.ActionBootCompleted));
-            Android.App.Application.Context.SendBroadcast(new Intent(Intent.ActionBootCompleted));
+            // The phone starts twice, as the host delivers its start.
+            ScheduleUp.AndroidHost.Program.Boot();
+            ScheduleUp.AndroidHost.Program.Boot();
             Assert.Equal(inAWindow ? 1 : 0, Reminders() - before);
         }
 

@@ -56,8 +56,7 @@ namespace ScheduleUp.Tests
         [Fact]
         public void ABasicLicenceCapsServicesAndClients()
         {
-            AppHarness.RegisterOwner();
-            AppHarness.EndLicenceAndRestart();
+            AppHarness.RegisterOwner(earlierTrialDaysLeft: -1);
             var serviceStore = DependencyService.Get<ICompanyServiceStore>();
             while (serviceStore.GetItemsAsync(true).Result.Count() < 5)
                 serviceStore.AddItemAsync(new CompanyService { Description = "S", Price = "1", TimePeriod = TimeSpan.FromMinutes(30) }).Wait();

@@ -191,21 +191,11 @@ namespace ScheduleUp.Tests
         [InlineData(-1)]
         public void AnEarlierTrialOfTheSameEmailIsNotRenewed(int daysLeft)
         {
-            // The Trials record of an earlier account of this e-mail, as UserStore writes it.
-            var email = NewEmail("again");
-            var earlier = new AuthenticatedUser { HashCode = StringUtils.GetSha256Hash(email), Licensing = new LicensingInfo { ExpiryDate = DateTime.Today.AddDays(daysLeft) } };
-            var batch = FirebaseFirestore.Instance.Batch();
-            batch.Set(FirebaseFirestore.Instance.Collection("Trials").Document(), earlier.toFirestoreUserHashCode());
-            Android.Gms.Tasks.TasksClass.Await(batch.Commit());
-
-            Start();
-            Press(Current, ApplicationMessages.LoginPage_NoAccount);
-            SignUp(CurrentPage<RegisterPage>(), email, "secret1", "secret1");
-            ShownMainPage();
+            var email = RegisterOwner("again", earlierTrialDaysLeft: daysLeft);
             var licence = BaseViewModel.Connection.CurrentUser.Licensing;
             Assert.Equal(DateTime.Today.AddDays(daysLeft), licence.ExpiryDate);
             Assert.Equal(daysLeft > 0 ? LicenseType.Trial : LicenseType.Basic, licence.ActiveLicenseType);
-            Assert.Single(Documents("Trials", "Email", earlier.HashCode));
+            Assert.Single(Documents("Trials", "Email", StringUtils.GetSha256Hash(email)));
             Said(daysLeft > 0 ? ApplicationMessages.Screen_UserThanks : ApplicationMessages.Screen_UserTrialLicenseExpired);
         }
 

@@ -75,8 +75,7 @@ namespace ScheduleUp.Tests
         [Fact]
         public void AnEndedTrialFallsToBasicAndIsNotExtended()
         {
-            AppHarness.RegisterOwner();
-            AppHarness.EndLicenceAndRestart();
+            AppHarness.RegisterOwner(earlierTrialDaysLeft: -1);
             AppHarness.OpenMenu(MenuItemType.Subscription);
             var page = AppHarness.CurrentPage<MySubscription>();
             Assert.Equal(("Basic", "1", "1"), (AppHarness.Beside(page, Type), AppHarness.Beside(page, Employees), AppHarness.Beside(page, Companies)));

@@ -73,8 +73,9 @@ namespace ScheduleUp.ViewModels
                 if (mainCompanyData != null)
                 {
                     // Re-reads the invite and company so ExternalInvite reflects the current
-                    // invite before the duplicate check.
-                    await PopulateWithData();
+                    // invite before the duplicate check; an expired invite is refused.
+                    if (!await PopulateWithData())
+                        return new KeyValuePair<bool, string>(false, ApplicationMessages.Screen_NewBusinesses_InvalidInvitationCode);
                     if (Connection.CurrentUser.Companies != null)
                     {
                         foreach (var company in Connection.CurrentUser.AllCompanies)

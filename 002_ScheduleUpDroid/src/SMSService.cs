@@ -368,7 +368,7 @@ namespace ScheduleUp.Droid
 
             }
             string userID = "no user id";
-            if (BaseViewModel.Connection.CurrentUser != null)
+            if (BaseViewModel.Connection != null && BaseViewModel.Connection.CurrentUser != null)
             {
                 userID = BaseViewModel.Connection.CurrentUser.ID;
             }
@@ -481,8 +481,8 @@ namespace ScheduleUp.Droid
             catch (Exception ex)
             {
                 Crashes.TrackError(ex, ErrorUtils.createCustomMessage("CustomErrorMessage", "Service exception: " + this.GetType().ToString() + " E_M: " + ex.ToString() + "  E_E:  " + ex.ToString()));
-                // Failures are swallowed and reported as false, not thrown.
-                return false;
+                // Reported, then thrown on, so the caller's loop waits and tries again.
+                throw;
             }
         }
 

@@ -18,6 +18,7 @@ namespace Android.OS
         public bool ContainsKey(string key) => _values.ContainsKey(key);
         public void PutParcelable(string key, Java.Lang.Object value) => _values[key] = value;
         public Java.Lang.Object GetParcelable(string key) => _values.TryGetValue(key, out var v) ? v as Java.Lang.Object : null;
+        public void PutAll(Bundle bundle) { foreach (var value in bundle._values) _values[value.Key] = value.Value; }
     }
 
     public enum BuildVersionCodes { M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30 }
@@ -70,6 +71,7 @@ namespace Android.Content
         public Android.Net.Uri Data { get; set; }
         public Android.OS.Bundle Extras { get; } = new Android.OS.Bundle();
         public Intent PutExtra(string key, string value) { Extras.PutString(key, value); return this; }
+        public Intent PutExtras(Android.OS.Bundle extras) { Extras.PutAll(extras); return this; }
         public string GetStringExtra(string key) => Extras.GetString(key);
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }

@@ -45,6 +45,14 @@ namespace ScheduleUp.Tests
             var company = user.AllCompanies.Single();
             Assert.Equal("Ioana", Field($"Companies/{company.CompanyID}/Contacts", company.RemoteClientID, "FirstName"));
             Assert.Equal("", Field($"Companies/{company.CompanyID}/Contacts", company.RemoteClientID, "LastName"));
+
+            // A linked company that no longer holds the user's record is passed over; the user is still saved.
+            TasksClass.Await(FirebaseFirestore.Instance.Collection($"Companies/{company.CompanyID}/Contacts").Document(company.RemoteClientID).Delete());
+            AppHarness.TapCell(AppHarness.CurrentPage<MyAccount>(), ApplicationMessages.Screen_MyAccount_Edit);
+            AppHarness.Type(AppHarness.CurrentPage<EditAccountInfo>(), ApplicationMessages.Screen_ClientPage_LasttNamePlaceholder, "Pop");
+            AppHarness.Toolbar(AppHarness.Current, 0);
+            AppHarness.CurrentPage<MyAccount>();
+            Assert.Equal("Pop", Field("Users", user.ID, "LastName"));
         }
 
         [Fact]

@@ -271,6 +271,19 @@ namespace ScheduleUp.Tests
         }
 
         [Fact]
+        public void AMonthlyOrYearlyAppointmentKeepsTheDayItStartedOn()
+        {
+            string Occurrences(DateTime start, int repeatType, DateTime until)
+            {
+                var a = new Appointment { AppointmentDate = start, IsRecursive = true, SelectedRepetitonTypeIndex = repeatType, RepetitionInterval = "1", HolidayEndDate = until };
+                a.BuildAppointmentSnapshots();
+                return string.Join(" ", a.AppointmentsSnapshots.Select(s => s.AppointmentDate.ToString("yyyy-MM-dd")));
+            }
+            Assert.Equal("2030-01-31 2030-02-28 2030-03-31 2030-04-30", Occurrences(new DateTime(2030, 1, 31), 2, new DateTime(2030, 5, 1)));
+            Assert.Equal("2028-02-29 2029-02-28 2030-02-28 2031-02-28 2032-02-29", Occurrences(new DateTime(2028, 2, 29), 3, new DateTime(2032, 3, 1)));
+        }
+
+        [Fact]
         public void ABookingQueuesAConfirmationAndAReminderTheDayBeforeAndACancellationWhenDeleted()
         {
             H.RegisterOwner();

@@ -51,7 +51,8 @@ namespace ScheduleUp.Tests
             SignIn(email, "wrong-password");
             Said(ApplicationMessages.Authentication_InvalidEmail(""));
 
-            SignIn(email, "secret1");
+            // The address may be typed in another case than at sign-up.
+            SignIn(email.ToUpperInvariant(), "secret1");
             ShownMainPage();
             Assert.Equal(email, BaseViewModel.Connection.CurrentUser.Email);
             Assert.Equal(BaseViewModel.Connection.CurrentUser.MainCompanyID, BaseViewModel.Connection.CurrentUser.Companies.Single().CompanyID);

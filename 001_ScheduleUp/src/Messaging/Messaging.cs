@@ -5,11 +5,13 @@ using Plugin.Permissions.Abstractions;
 using System;
 using System.Threading.Tasks;
 using ScheduleUp.Utils;
+using Xamarin.Forms;
 
 namespace ScheduleUp.Messaging
 {
     /// <summary>
-    /// Sends SMS and e-mail through Plugin.Messaging on a worker thread.
+    /// Sends SMS through Plugin.Messaging on a worker thread, and opens the e-mail composer on the
+    /// main thread.
     /// </summary>
     public class Messaging
     {
@@ -42,7 +44,7 @@ namespace ScheduleUp.Messaging
 
         public static Task SendEmail(String EmailAddress, String Subject, String EmailBody)
         {
-            return Task.Run(() => 
+            return Device.InvokeOnMainThreadAsync(() => 
             {
                 var messenger = CrossMessaging.Current.EmailMessenger;
 

@@ -165,7 +165,8 @@ namespace ScheduleUp.Models
                 }
                 else if (this.AppointmentDate > currentTime)
                 {
-                    this.StatusColor = Color.FromHex("2e7d32");
+                    this.AppointmentStatus = ApplicationMessages.Appointment_Status_Follows;
+                    this.StatusColor = Color.Gray;
                 }
             }
             catch (Exception ex)
@@ -945,14 +946,15 @@ namespace ScheduleUp.Models
                             }
                         case 2:
                             {
-                                //months                                
-                                appointmentDate = appointmentDate.AddMonths(interval);
+                                //months, counted from the first occurrence so a day clamped to a
+                                //short month's end (31 Jan -> 28 Feb) is not kept for the later ones
+                                appointmentDate = snapshot.AppointmentDate.AddMonths(interval * (i + 1));
                                 break;
                             }
                         case 3:
                             {
-                                //years
-                                appointmentDate = appointmentDate.AddYears(interval);
+                                //years, counted from the first occurrence (29 Feb comes back)
+                                appointmentDate = snapshot.AppointmentDate.AddYears(interval * (i + 1));
                                 break;
                             }
                     }

@@ -73,7 +73,15 @@ namespace ScheduleUp.Models
                 RaisePropertyChanged(nameof(this.InitialsBackgroundColor)); }
         }
 
-        public ClientType Type { get => _type; set => SetProperty(ref _type, value); }
+        // The name, initials, colours, icon and the person/company flags all derive from Type.
+        public ClientType Type { get => _type; set { SetProperty(ref _type, value);
+                RaisePropertyChanged(nameof(this.ClientOrCompanyName));
+                RaisePropertyChanged(nameof(this.Initials));
+                RaisePropertyChanged(nameof(this.InitialsTextColor));
+                RaisePropertyChanged(nameof(this.InitialsBackgroundColor));
+                RaisePropertyChanged(nameof(this.ClientImage));
+                RaisePropertyChanged(nameof(this.IsCompany));
+                RaisePropertyChanged(nameof(this.IsPerson)); } }
 
         public string HashCode { get => _hashCode; set => SetProperty(ref _hashCode, value); }
 

@@ -119,7 +119,7 @@ namespace ScheduleUp.ViewModels
 
         public Color CurrentEmployeeInitialsTextColor
         {
-            get { return this.CurrentEmployee == null ? Color.LightGray : ColorUtils.getInitialsTextColor(this.CurrentEmployee.FirstName + " " + this.CurrentEmployee.LastName, false); }
+            get { return this.CurrentEmployee == null ? Color.DimGray : ColorUtils.getInitialsTextColor(this.CurrentEmployee.FirstName + " " + this.CurrentEmployee.LastName, false); }
         }
 
         /// <summary>

@@ -145,7 +145,7 @@ namespace ScheduleUp.ViewModels
             { 
                 if (this.CurrentEmployee == null)
                 { 
-                    return Color.LightGray;
+                    return Color.DimGray;
                 } 
                 else 
                 {
@@ -278,8 +278,11 @@ namespace ScheduleUp.ViewModels
                     return;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.Error.WriteLine(ex.ToString());
+                Crashes.TrackError(ex, ErrorUtils.createCustomMessage("CustomErrorMessage", "E_L: " + this.GetType().ToString() + " E_M: " + ex.Message + "  E_E:  " + ex.ToString()));
+                DisplayInformationMessageFromViewModelOnUserInterface(ApplicationMessages.HandleData_Title, ApplicationMessages.HandleData_FailedToGetData, ApplicationMessages.DialogReponse_Continue, null);
                 return;
             }
             finally

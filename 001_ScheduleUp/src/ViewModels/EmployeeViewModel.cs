@@ -125,7 +125,7 @@ namespace ScheduleUp.ViewModels
             try
             {
                 // Cleared before the fetch, so the list stays empty while waiting and also if the
-                // fetch throws, since the exception is swallowed below.
+                // fetch throws, which is reported below.
                 PersonsGrouped.Clear();
                 var filter = new System.Collections.Generic.Dictionary<string, object>();
                 filter.Add("IsEmployee", true);
@@ -150,9 +150,11 @@ namespace ScheduleUp.ViewModels
                     UpdatePersonsGrouped(items);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Console.Error.WriteLine(ex.ToString());
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, ErrorUtils.createCustomMessage("CustomErrorMessage", ("E_L: " + GetType().ToString() + " E_M: " + ex.Message + "  E_E:  " + ex.ToString())));
+                DisplayInformationMessageFromViewModelOnUserInterface(ApplicationMessages.HandleData_Title, ApplicationMessages.HandleData_FailedToGetData, ApplicationMessages.DialogReponse_Continue);
             }
             finally
             {

@@ -91,7 +91,7 @@ namespace ScheduleUp.ViewModels
                     {
                         foreach (var company in Connection.CurrentUser.BlockedCompanies)
                         {
-                            if (company.CompanyID == NewBusiness.CompanyData.InviteCode)
+                            if (company.CompanyID == NewBusiness.ExternalInvite.CompanyId)
                             {
                                 return new KeyValuePair<bool, string>(false, string.Format(ApplicationMessages.Screen_NewBusinesses_LinkAlreadyExistsButUserAccessIsDenied, mainCompanyData.CompanyData.ClientOrCompanyName));
                             }

@@ -172,11 +172,11 @@ namespace ScheduleUp.Views
         private async void SaveItem_Clicked(object sender, EventArgs e)
         {
 
-            // PopToRootAsync is awaited but the method does not return, so validation and saving
-            // still run after the page starts closing.
+            // Nothing changed: the page closes with nothing validated or saved.
             if (!ViewModel.AppointmentHasChanges())
             {
                 await Navigation.PopToRootAsync();
+                return;
             }
 
             // validation messages/warnings about the model and the current changes in total

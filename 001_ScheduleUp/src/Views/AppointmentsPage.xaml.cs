@@ -62,8 +62,8 @@ namespace ScheduleUp.Views
                     });
             }
 
-            // Announcements are fetched and shown a second time after the timer is set up, so the
-            // user can see announcement dialogs twice per appearance.
+            // Announcements are fetched again after the timer is set up; the first fetch deleted those
+            // it showed, so only ones added since are shown.
             announcements = await _viewModel.GetUserAnnouncements();
             await DisplayAnnouncements(announcements);
         }

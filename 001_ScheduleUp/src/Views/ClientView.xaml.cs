@@ -75,10 +75,12 @@ namespace ScheduleUp.Views
                 catch (FeatureNotSupportedException fbsEx)
                 {
                     // Email is not supported on this device
+                    await Application.Current.MainPage.DisplayAlert(ApplicationMessages.DialogTitle_Error, ApplicationMessages.Authentication_CannotSendEmail(vm.Email), ApplicationMessages.DialogReponse_Continue);
                 }
                 catch (Exception ex)
                 {
                     // Some other exception occurred
+                    await Application.Current.MainPage.DisplayAlert(ApplicationMessages.DialogTitle_Error, ApplicationMessages.Authentication_CannotSendEmail(vm.Email), ApplicationMessages.DialogReponse_Continue);
                 }
             }
             else

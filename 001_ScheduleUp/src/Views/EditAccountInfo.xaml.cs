@@ -34,10 +34,10 @@ namespace ScheduleUp.Views
                     Crashes.TrackError(ex, ErrorUtils.createCustomMessage("CustomErrorMessage", "Unable to update the user: " + ex.Message + "  E_E:  " + ex.ToString()));
 
                     await DisplayAlert(ApplicationMessages.DialogTitle_Error, ApplicationMessages.Screen_MyAccount_ErrorOnUpdatingData, ApplicationMessages.DialogReponse_Continue);
+                    // The page stays open with the user's edits, so the save can be tried again.
+                    return;
                 }
 
-                // Runs after a failed update too, so the page closes once the error alert is
-                // dismissed and the unsaved edits are lost.
                 await Navigation.PopAsync();
             }
             else
@@ -49,7 +49,7 @@ namespace ScheduleUp.Views
         }
 
         async void Cancel_Clicked(object sender, EventArgs e) {
-            await Navigation.PopModalAsync();
+            await Navigation.PopAsync();
         }
     }
 }

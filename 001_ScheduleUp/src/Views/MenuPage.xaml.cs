@@ -30,10 +30,9 @@ namespace ScheduleUp.Views
         public MenuPage()
         {
             InitializeComponent();
-            // Removing before adding keeps at most one handler per method, so recreating the page
-            // does not stack duplicate rebuilds on the static event.
-            AuthenticatedUser.UpdateMenuItem -= UserDataChanged;
-            AuthenticatedUser.UpdateMenuItem += UserDataChanged;
+            // Assigned, not added: the menu of an earlier MainPage stops rebuilding on the static
+            // event and can be freed.
+            AuthenticatedUser.UpdateMenuItem = UserDataChanged;
             BaseViewModel.Connection.CurrentUser.RefreshMenuItems();
             // ItemsSource is set again here because the rebuild may already have run; without it
             // the list would stay empty until the next user data change.
@@ -89,8 +88,7 @@ namespace ScheduleUp.Views
             if (BaseViewModel.Connection.CurrentUser.Companies != null &&  
                     BaseViewModel.Connection.CurrentUser.Companies.Count > 0)
             {
-                // hasClients only adds or removes the staff entry; the monthly view icon also
-                // differs between the two lists.
+                // hasClients only adds or removes the staff entry.
                 if(hasClients)
                 {
                     menuItems = new List<HomeMenuItem>
@@ -111,7 +109,7 @@ namespace ScheduleUp.Views
                     menuItems = new List<HomeMenuItem>
                     {
                         new HomeMenuItem {Id = MenuItemType.Appointments, Title = ApplicationMessages.Screen_ClientDetailPage_TabAppointments, ImageData = IconImage.ImageAppointments},
-                        new HomeMenuItem {Id = MenuItemType.AppointmentsPerMonth, Title = ApplicationMessages.MenuItem_AppointmentsMonth, ImageData = IconImage.ImageAppointments, EndsSection = true },
+                        new HomeMenuItem {Id = MenuItemType.AppointmentsPerMonth, Title = ApplicationMessages.MenuItem_AppointmentsMonth, ImageData = IconImage.ImageMonthlyAppointments, EndsSection = true },
                         new HomeMenuItem {Id = MenuItemType.Clients, Title = ApplicationMessages.Screen_ClientPage_Clients, ImageData = IconImage.ImageClients },
                         new HomeMenuItem {Id = MenuItemType.Services, Title = ApplicationMessages.Screen_Services_Title, ImageData = IconImage.ImageServices },
                         new HomeMenuItem {Id = MenuItemType.Messages, Title = ApplicationMessages.Screen_Messages_Title, ImageData = IconImage.ImageMessages },

@@ -104,7 +104,7 @@ namespace ScheduleUp.Views
         private async void IsSendSMSInRoaming_Toggled(object sender, ToggledEventArgs e)
         {
             if (viewModel.IsSmsServiceSectionVisible) await SaveSettings();
-            else await OpenWebToDownloadApp();
+            else if (e.Value) await OpenWebToDownloadApp();
         }
 
         private async Task SaveSettings()

@@ -50,10 +50,10 @@ namespace ScheduleUp.Views
                     Console.Error.WriteLine(ex.ToString());
                     Crashes.TrackError(ex, ErrorUtils.createCustomMessage("CustomErrorMessage", "Unable to create new client: " + ex.Message + "  E_E:  " + ex.ToString()));
                     await DisplayAlert(ApplicationMessages.DialogTitle_Error,ApplicationMessages.Screen_NewClientPage_Clients, ApplicationMessages.DialogReponse_Continue);
+                    // The page stays open with the input, so the save can be tried again.
+                    return;
                 }
 
-                // Runs whether or not the add threw, so after the error alert the page still
-                // closes and the unsaved input is lost.
                 await Navigation.PopAsync();
             }
             else
@@ -66,8 +66,8 @@ namespace ScheduleUp.Views
 
         async void Cancel_Clicked(object sender, EventArgs e)
         {
-            // Uses the modal stack, unlike Save, which pops the navigation stack.
-            await Navigation.PopModalAsync();
+            // The page is pushed on the navigation stack, as Save assumes.
+            await Navigation.PopAsync();
         }
     }
 }

@@ -18,7 +18,7 @@ namespace ScheduleUp.Views
 
         async void Cancel_Clicked(object sender, EventArgs e)
         {
-            await Navigation.PopModalAsync();
+            await Navigation.PopAsync();
         }
 
         async void AboutContact_Tapped(object sender, EventArgs e)

@@ -57,7 +57,7 @@ namespace ScheduleUp.Views
 
         async void Cancel_Clicked(object sender, EventArgs e)
         {
-            await Navigation.PopModalAsync();
+            await Navigation.PopAsync();
         }
 
         async void Delete_Clicked(object sender, EventArgs e)

@@ -100,7 +100,7 @@ namespace ScheduleUp.Droid.Authentication
             }
             if (FirebaseAuth.Instance.CurrentUser == null)
             {
-                new Exception("Firebase CurrentUser is null when trying to check if user is marked for deletion for email " + email);
+                throw new Exception("Firebase CurrentUser is null when trying to check if user is marked for deletion for email " + email);
             }
             var args = new Dictionary<string, object> { { "Email", email } };
             var userToDelete = await ((IUserToDeleteStore)DependencyService.Get<IUserToDeleteStore>()).GetItemAsync(args);

@@ -146,7 +146,8 @@ namespace ScheduleUp.Droid.Authentication
                     throw new Exception("Failed to sign in to firebase with email and pass for email " + email);
                 }
 
-                AuthenticatedUser user = await _authManager.searchForExistingUser(email);
+                // Looked up by the address Firebase keeps, as at sign-up, not as typed (its case may differ).
+                AuthenticatedUser user = await _authManager.searchForExistingUser(firebaseResult.User.Email);
                 // Firebase accepted the credentials but the store has no matching record, so the
                 // login counts as failed.
                 if (user == null)

@@ -22,11 +22,12 @@ namespace ScheduleUp.Droid.Listeners
             }
             else
             {
-                // A failure with no exception leaves _tcs never completed, so awaiting it hangs.
+                // A failure with no exception (a cancelled task) cancels _tcs, so an awaiter does not hang.
                 if (task.Exception != null)
                 {
                     _tcs.TrySetException(task.Exception);
                 }
+                _tcs.TrySetCanceled();
             }
         }
     }

@@ -561,8 +561,9 @@ namespace ScheduleUp.Droid.Services
                 writeBatch.Delete(msg2);
             }
 
-            // When no new texts are queued, the old ids stay on the item even though their
-            // documents are deleted in this batch.
+            // The deleted texts' ids go; AddSMSMessages sets those of the texts it queues.
+            item.FirstTextMessageID = null;
+            item.SecondTextMessageID = null;
             await AddSMSMessages(item, writeBatch);
 
             var appointmentRef = FirebaseFirestore.Instance.Collection("Companies").Document(BaseViewModel.Connection.CurrentUser.MainCompanyID).Collection("Appointments").Document(item.Id);

@@ -40,8 +40,8 @@ namespace ScheduleUp.Droid.Services
                 var firebaseDatabse = FirebaseFirestore.Instance;
                 var batch = firebaseDatabse.Batch();
 
-                //Removing the contact from the current user's main company
-                var document = FirebaseFirestore.Instance.Collection("Companies").Document(BaseViewModel.Connection.CurrentUser.MainCompanyID).Collection("Contacts").Document(id);
+                //Removing the company document
+                var document = FirebaseFirestore.Instance.Collection("Companies").Document(id);
                 batch.Delete(document);
                 batch.Commit();
                 return true;

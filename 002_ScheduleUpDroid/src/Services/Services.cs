@@ -412,8 +412,9 @@ namespace ScheduleUp.Droid.Services
                 IEnumerable<Client> clients =
                     contactSnapshot.Documents.Select(doc => doc.toClient()).ToList();
 
-                // linq statements cant be translated to query instruction - had to filter the data after
-                return clients.Where(a => a.IsEmployee).OrderBy(a => a.ClientOrCompanyName).AsEnumerable();
+                // linq statements cant be translated to query instruction - had to filter the data after,
+                // by the IsEmployee value asked for, if any
+                return clients.Where(a => !isEmployeeInFilters || a.IsEmployee == (bool)filters[nameof(Client.IsEmployee)]).OrderBy(a => a.ClientOrCompanyName).AsEnumerable();
             });
         }
 
@@ -542,11 +543,15 @@ namespace ScheduleUp.Droid.Services
                 LinkedCompany compDocToDelete = linkedCompanies.Where(
                     c => c.CompanyID == BaseViewModel.Connection.CurrentUser.MainCompanyID).FirstOrDefault();
 
-                Firebase.Firestore.DocumentReference clientRef =
-                    Firebase.Firestore.FirebaseFirestore.Instance.Collection($"Users")
-                    .Document($"{item.UserBindedToThisEmployee}").Collection($"UserCompanies")
-                    .Document(compDocToDelete.Id);
-                batchJob.Delete(clientRef);
+                // No link to the current main company (already removed): there is none to delete.
+                if (compDocToDelete != null)
+                {
+                    Firebase.Firestore.DocumentReference clientRef =
+                        Firebase.Firestore.FirebaseFirestore.Instance.Collection($"Users")
+                        .Document($"{item.UserBindedToThisEmployee}").Collection($"UserCompanies")
+                        .Document(compDocToDelete.Id);
+                    batchJob.Delete(clientRef);
+                }
 
                 Firebase.Firestore.DocumentReference announcementRef =
                     Firebase.Firestore.FirebaseFirestore.Instance.Collection($"Users")

@@ -141,9 +141,9 @@ namespace ScheduleUp.Droid.Services
                         DocumentReference document = FirebaseFirestore.Instance.Collection("Companies").Document(linkedCompany.CompanyID).Collection("Contacts").Document(linkedCompany.RemoteClientID);
                         DocumentSnapshot snapshot = GetDocumentSnapshot(document);
 
-                        // If the snapshot is null, this means that this employee no longer exists and the link is corrupt
+                        // If the snapshot is null or empty, this means that this employee no longer exists and the link is corrupt
                         // as the linked employee does not exists.
-                        if (snapshot != null)
+                        if (snapshot != null && snapshot.Exists())
                         {
                             Client emp = snapshot.toClient();
 
@@ -700,6 +700,9 @@ namespace ScheduleUp.Droid.Services
                     DocumentReference document = FirebaseFirestore.Instance.Collection("Companies").Document(company.CompanyID).Collection("Contacts").Document(company.RemoteClientID);
                     DocumentSnapshot snapshot = GetDocumentSnapshot(document);
                     Client favouriteClieny = snapshot.toClient();
+                    // The contact no longer exists: a corrupt link, with no record to update.
+                    if (favouriteClieny == null)
+                        continue;
 
                     favouriteClieny.FirstName = user.FirstName;
                     favouriteClieny.LastName = user.LastName;

@@ -14,8 +14,7 @@ namespace ScheduleUp.Models.Cache
     public class TheMotherFuckerCache
     {
         /// <summary>
-        /// Guards CachedCompanies and the SMS timestamp across threads. ResetCache does not take
-        /// it.
+        /// Guards CachedCompanies and the SMS timestamp across threads.
         /// </summary>
         object _locker;
 
@@ -38,9 +37,12 @@ namespace ScheduleUp.Models.Cache
         /// </summary>
         public void ResetCache()
         {
-            DateTime today = DateTime.Now;
-            CreationDate = new DateTime(today.Year, today.Month, today.Day);
-            CachedCompanies = new List<CompanyCache>();
+            lock (_locker)
+            {
+                DateTime today = DateTime.Now;
+                CreationDate = new DateTime(today.Year, today.Month, today.Day);
+                CachedCompanies = new List<CompanyCache>();
+            }
         }
 
         public bool AreSMSMessagesLoaded()

@@ -39,12 +39,10 @@ namespace ScheduleUp.Views.BaseViews
         /// </summary>
         public static async void DisplayDialogInfo(MasterDetailPage View, object MessageItems)
         {
-            // Runs outside the try block, so a non-list payload throws here and is not turned into
-            // a toast. Being async void, that exception is not returned to the caller.
-            var displayItems = (List<string>)MessageItems;
-
             try
             {
+                // Inside the try block, so a non-list payload is turned into the toast below.
+                var displayItems = (List<string>)MessageItems;
                 if (displayItems.Count == 4)
                     await View.DisplayAlert(displayItems[0].ToString(), displayItems[1].ToString(), displayItems[2].ToString(), displayItems[3].ToString());
                 else if (displayItems.Count == 3)

@@ -94,6 +94,7 @@ namespace LocalNotificationDemo.Droid
             Bundle valuesForActivity = new Bundle();
             valuesForActivity.PutString(this.Key, this.Value);
             Intent resultIntent = new Intent(_context, typeof(MainActivity));
+            resultIntent.PutExtras(valuesForActivity);
             // CancelCurrent replaces any earlier pending intent with the same request code.
             PendingIntent resultPendingIntent = PendingIntent.GetActivity(_context, 0, resultIntent, PendingIntentFlags.CancelCurrent);
             AndroidX.Core.App.NotificationCompat.Builder builder = new AndroidX.Core.App.NotificationCompat.Builder(_context, CHANNEL_ID)
@@ -126,7 +127,8 @@ namespace LocalNotificationDemo.Droid
             channel.SetSound(null, null);
             channel.Importance = NotificationImportance.High;
             channel.EnableVibration(true);
-            channel.SetVibrationPattern(new long[] { 1000 });
+            // The first entry is the wait before vibrating, the second how long it vibrates.
+            channel.SetVibrationPattern(new long[] { 0, 1000 });
             var manager = (NotificationManager)context.GetSystemService(Context.NotificationService);
             manager.CreateNotificationChannel(channel);
         }
